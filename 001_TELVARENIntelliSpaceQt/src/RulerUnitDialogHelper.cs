@@ -1,0 +1,38 @@
+using LogicLayer;
+using System;
+
+namespace TELVAREN.IntelliSpace.Qt
+{
+	public class RulerUnitDialogHelper : IRulerUnitDialog
+	{
+		private bool IsOpen;
+		public UnitType Type {get;set;}
+		
+		public RulerUnitDialogHelper ()
+		{
+			Type = UnitType.Inch;
+			QtInterface.Instance.DialogClosed+= (object source, DialogClosedEventArgs args) => {
+				if (args.Dialog == DialogType.RulerUnitDialog)
+				{
+					Type = (UnitType)args.Result;
+					IsOpen = false;
+				}
+			};
+		}
+		
+		
+		/// <summary>
+		/// Blocks the caller while pumping native events until DialogClosed reports this dialog;
+		/// the chosen unit then becomes Type.
+		/// </summary>
+		public void Open ()
+		{
+			QtInterface.QOpenRulerUnitDialog();
+			// Set after opening the dialog, so a close that is handled during QOpenRulerUnitDialog
+			// would be overwritten and the loop would not end.
+			IsOpen = true;
+			
+			while (IsOpen) QtInterface.QProcessEvents();
+		}
+	}
+}

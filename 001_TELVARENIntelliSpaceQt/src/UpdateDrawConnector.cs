@@ -1,0 +1,112 @@
+using System;
+using LogicLayer;
+using LogicLayer.Data;
+using ComponentLayer;
+using LogicLayer.Strategies;
+using System.Threading;
+using System.Timers;
+
+namespace TELVAREN.IntelliSpace.Qt
+{
+    public class UpdateDrawConnector
+    {
+        SmartDrawingEngine Engine;
+        /// <summary>
+        /// The thread id of the constructing thread, on which updates are handled directly.
+        /// </summary>
+        int UIThread;
+        bool FirstDraw = false;
+        System.Timers.Timer StrokeTimer;
+        bool StrokeFinished = true;
+
+        public UpdateDrawConnector()
+        {
+            // After a stroke ends, drawing resumes after 500 ms if no new stroke has begun in the
+            // meantime.
+            StrokeTimer = new System.Timers.Timer(500);
+            StrokeTimer.Elapsed += (a, b) =>
+            {
+                if (StrokeFinished) Engine.IsNowDrawing = false;
+            };
+            Engine = new SmartDrawingEngine();
+            UIThread = Thread.CurrentThread.ManagedThreadId;
+        }
+
+        public void Start()
+        {
+            LayerFacade.Instance.Update += (object sender, ActionUpdateEventArgs args) =>
+                {
+                    // Updates raised off the UI thread are marshalled onto Gtk, because
+                    // HandleUpdate touches both the engine and the UI.
+                    if (UIThread != Thread.CurrentThread.ManagedThreadId)
+                    {
+                        Gtk.Application.Invoke((a, b) =>
+                            {
+                                this.HandleUpdate(args);
+                            });
+                        return;
+                    }
+                    HandleUpdate(args);
+                };
+        }
+
+        public void Stop()
+        {
+            Engine.StopThread();
+        }
+
+        public void Clear()
+        {
+            Engine.ClearCanvas();
+        }
+
+        private void HandleUpdate(ActionUpdateEventArgs args)
+        {
+            ProjectAdapter.Instance.HasSaved = false;
+
+            if (args.Type == ActionType.AddPage
+                && args.SelectedElement is IElementPage)
+            {
+                LayerFacade.Instance.Redraw();
+            }
+
+            if (args.Type == ActionType.AddVideo)
+            {
+                LayerFacade.Instance.Deselect();
+            }
+
+            if (args.Type == ActionType.ClearAll
+                && args.State == ActionState.Finished)
+            {
+                Engine.ClearCanvas();
+            }
+
+            // Drawing is suppressed while a stroke is in progress.
+            if (args.Type == ActionType.Stroke && args.State == ActionState.Before)
+            {
+                StrokeFinished = false;
+                Engine.IsNowDrawing = true;
+            }
+
+            if (args.Type == ActionType.Stroke && args.State == ActionState.After)
+            {
+                StrokeFinished = true;
+                StrokeTimer.Start();
+            }
+
+            // Any non-stroke action re-enables drawing immediately.
+            if (args.Type != ActionType.Stroke)
+            {
+                StrokeTimer.Stop();
+                Engine.IsNowDrawing = false;
+            }
+
+            // The draw loop is started lazily, on the first Before event.
+            if (args.State == ActionState.Before && !FirstDraw)
+            {
+                FirstDraw = true;
+                Engine.StartThread();
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace TELVAREN.Tools.Persistence
+{
+    public class ObjectReader
+    {
+        public static object read(string filename)
+        {
+            Stream fileStream = null;
+            try
+            {
+                object obj = new object();
+                fileStream = File.Open(filename, FileMode.Open, FileAccess.Read);
+                BinaryFormatter formatter = new BinaryFormatter();
+                obj = formatter.Deserialize(fileStream);
+                return obj;
+            }
+            catch (Exception e)
+            {
+                throw (e);
+            }
+            finally
+            {
+                if (fileStream != null)
+                {
+                    fileStream.Close();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace TELVAREN.Tools.Persistence
+{
+    public class ObjectWriter
+    {
+        public static void write(object obj, string filename)
+        {
+            Stream fileStream = null;
+            fileStream = File.Open(filename, FileMode.Create);
+            BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Serialize(fileStream, obj);
+            fileStream.Close();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace ComponentLayer
+{
+    public enum EFileType
+    {
+        Image,
+        Folder,
+        /// <summary>
+        /// Selects the encoded image format that InitImage reads as nested base64 text.
+        /// </summary>
+        TELVARENImage,
+        Video,
+        Document,
+        All,
+        SaveSupported,
+        OpenSupported
+    }
+}

@@ -1,0 +1,13 @@
+namespace ComponentLayer
+{
+    public enum PageBackgroundStyle
+    {
+        Lines,
+        Grid,
+
+        /// <summary>
+        /// Page drawn with no ruling.
+        /// </summary>
+        None
+    }
+}

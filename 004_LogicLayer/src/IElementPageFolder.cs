@@ -1,0 +1,27 @@
+using System;
+using ComponentLayer;
+using ComponentLayer.Elements.Interface;
+
+namespace LogicLayer
+{
+    /// <summary>
+    /// A group of pages; it raises events when the current page is switched, added or deleted.
+    /// </summary>
+    public interface IElementPageFolder : IElementGroup , ICanvasElement
+    {
+        event EventHandler PageSwitched;
+        event EventHandler PageDeleted;
+        event EventHandler PageAdded;
+
+        IElementPage CurrentPage { get; set; }
+        /// <summary>
+        /// Write only; sets the action layer used as the update source.
+        /// </summary>
+        ActionLayer.IActionLayer UpdateSource { set; }
+        void SelectPage(int index);
+        void ClosePage(int index);
+        void NewPage(IElementPage egroup);
+        void AddPages(IElementGroup pageGroup);
+        void Dispose();
+    }
+}
