@@ -12,6 +12,16 @@ namespace ComponentLayer
         Document,
         All,
         SaveSupported,
-        OpenSupported
+        OpenSupported,
+        /// <summary>
+        /// The project file, saved as .cnp.
+        /// </summary>
+        ePROJECT = Folder,
+        CNP = Folder,
+        eIMAGE = Image,
+        eMOVIE = Video,
+        ePALETTE = TELVARENImage,
+        Any = All,
+        Pdf = Document
     }
 }

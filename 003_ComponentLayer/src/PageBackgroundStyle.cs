@@ -8,6 +8,14 @@ namespace ComponentLayer
         /// <summary>
         /// Page drawn with no ruling.
         /// </summary>
-        None
+        None,
+        Blank = None,
+        Ruled = Lines,
+        Gridded = Grid,
+
+        /// <summary>
+        /// The style set between two drawing passes, before the page's own style is set again.
+        /// </summary>
+        Marble = 3
     }
 }

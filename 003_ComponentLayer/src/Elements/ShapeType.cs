@@ -29,6 +29,14 @@ namespace ComponentLayer.Elements
 		Ellipse = 0,
 		Pentagon = 5,
 		Hexagon = 6,
+		Circle = Ellipse,
+		Square = Rectangle,
+		Polygon = Hexagon,
+		/// <summary>
+		/// Six corners: two on top, one at each side and two below, so the shape tool draws it
+		/// as the hexagon.
+		/// </summary>
+		Star = 6,
 	}
 	
 #endregion

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ComponentLayer;
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using System.Linq;
 using ComponentLayer.Attributes;

@@ -6,7 +6,12 @@ namespace ComponentLayer.Elements.Interface
     public enum PenStyle
     {
         MarkerPen,
-        BallPointPen
+        BallPointPen,
+        Standard = BallPointPen,
+        Regular = BallPointPen,
+        PenNormal = BallPointPen,
+        Solid = BallPointPen,
+        Highlighter = MarkerPen
     }
 
     /// <summary>
