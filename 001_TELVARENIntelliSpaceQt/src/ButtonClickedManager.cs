@@ -9,7 +9,6 @@ using ComponentLayer.Elements;
 using ComponentLayer.Elements.Interface;
 
 using TELVAREN.Tools.Maths;
-using TELVAREN.Tools.FileSys;
 
 using LogicLayer;
 using LogicLayer.Data;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using ComponentLayer;
 using ComponentLayer.Attributes;
-using ComponentLayer.Elements.Implementation;
 using ComponentLayer.Elements.Interface;
 using TELVAREN.Tools.Maths;
 using TELVAREN.Tools;

@@ -4,9 +4,7 @@ using ComponentLayer;
 using System.IO;
 using ComponentLayer.Elements;
 using System.Runtime.InteropServices.ComTypes;
-using LogicLayer.Operations;
 using ComponentLayer.Elements.Interface;
-using ComponentLayer.Data;
 using LogicLayer;
 
 namespace TELVAREN.IntelliSpace.Qt

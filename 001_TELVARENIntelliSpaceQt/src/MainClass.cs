@@ -1,4 +1,3 @@
-using ComponentLayer.Factories.VectorShapeFactory;
 using Gtk;
 using LogicLayer.ActionLayer;
 using LogicLayer.Data;

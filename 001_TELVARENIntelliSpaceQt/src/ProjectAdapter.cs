@@ -4,8 +4,6 @@ using LogicLayer;
 using LogicLayer.Data;
 using ComponentLayer.Elements;
 using ComponentLayer.Elements.Interface;
-using ComponentLayer.Data;
-using LogicLayer.Operations;
 
 namespace TELVAREN.IntelliSpace.Qt
 {

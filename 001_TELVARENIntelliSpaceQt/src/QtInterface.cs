@@ -5,12 +5,7 @@ using System.Runtime.InteropServices;
 using ComponentLayer;
 using ComponentLayer.Attributes;
 using ComponentLayer.Elements.Interface;
-using ComponentLayer.Graphics;
-using ComponentLayer.InkInput;
 using TELVAREN.Tools.Maths;
-using ComponentLayer.GlobalData;
-using ComponentLayer.Shapes;
-using Mono.Cairo;
 
 namespace TELVAREN.IntelliSpace.Qt
 {

@@ -4,7 +4,6 @@ using ComponentLayer.Attributes;
 using ComponentLayer.Elements;
 using LogicLayer;
 using LogicLayer.Data;
-using LogicLayer.Strategies;
 using System.Threading;
 
 namespace TELVAREN.IntelliSpace.Qt

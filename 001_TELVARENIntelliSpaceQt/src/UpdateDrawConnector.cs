@@ -2,7 +2,6 @@ using System;
 using LogicLayer;
 using LogicLayer.Data;
 using ComponentLayer;
-using LogicLayer.Strategies;
 using System.Threading;
 using System.Timers;
 

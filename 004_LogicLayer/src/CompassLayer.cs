@@ -1,5 +1,4 @@
 using System;
-using TELVAREN.Tools.Loggings;
 using LogicLayer.ActionLayer;
 using LogicLayer.ActionLayer.Interface;
 using ComponentLayer;
@@ -11,7 +10,6 @@ using ComponentLayer.Attributes;
 
 using E=ComponentLayer.Elements.Interface;
 
-using ComponentLayer.Elements.Text;
 using TELVAREN.Tools.Maths;
 
 

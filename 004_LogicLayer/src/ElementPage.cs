@@ -1,5 +1,4 @@
 using System;
-using TELVAREN.TELVARENData;
 using ComponentLayer.Elements;
 using ComponentLayer;
 using ComponentLayer.Elements.Interface;
@@ -9,7 +8,7 @@ namespace LogicLayer
     /// <summary>
     /// A page is a group that also keeps its own undo/redo history and raises Selected and Closed.
     /// </summary>
-    public class ElementPage : ElementGroup, IElementPage
+    public class ElementPage : ElementGroup, IElementPage, ISerializableElement
     {
         public event EventHandler Selected;
         public event EventHandler Closed;
@@ -69,7 +68,8 @@ namespace LogicLayer
 
         /// <summary>
         /// Each read builds a new plain ElementGroup, so the saved copy leaves out the page's
-        /// history and events.
+        /// history and events. The children are listed virtually, so they keep this page as their
+        /// parent; the group saves each adapter as the element it wraps.
         /// </summary>
         public CanvasElement SerializableType
         {
@@ -81,7 +81,7 @@ namespace LogicLayer
                 ele.BackGroundImage = BackGroundImage;
                 foreach (ICanvasElement c in Children)
                 {
-                    ele.Add(c);
+                    ele.Add(c, true);
                 }
                 return ele;
             }

@@ -1,5 +1,4 @@
 using ComponentLayer;
-using ComponentLayer.Data;
 using ComponentLayer.Elements;
 using ComponentLayer.Elements.Interface;
 using LogicLayer.ActionLayer;

@@ -23,5 +23,6 @@ namespace LogicLayer
         void NewPage(IElementPage egroup);
         void AddPages(IElementGroup pageGroup);
         void Dispose();
+        CanvasElement SerializableType { get; }
     }
 }

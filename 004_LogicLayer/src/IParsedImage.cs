@@ -20,7 +20,14 @@ namespace LogicLayer
         Select,
         Error,
         All,
-        Clear
+        Clear,
+        Deleted,
+        Started = Start,
+        Before = Start,
+        After = Finish,
+        Finished = Finish,
+        Completed = Finish,
+        FreeElementMade = Finish
     }
     /// <summary>
     /// Kind of action reported in an update; StrokeColor and StrokeThickness updates carry a buffer
@@ -31,18 +38,29 @@ namespace LogicLayer
         None, Lasso, Direct, Shape, Arrow, Stroke, StrokeColor, StrokeThickness, Eraser, Manipulation,
         SelectionIndicator, ContextMenu, Compass, Ruler, Protractor, MyCloud, TextEdit, Fill, Selection,
         ResourceLibrary, Group, UnGroup, PointEraser, Cut, Copy, CopyHere, CopyToNewPage, Delete, Trash,
-        HandwritingRecognition, ShapeRecognition, Curtain, Canvas, Add, Remove, Screenshot, Extras, Stamp
+        HandwritingRecognition, ShapeRecognition, Curtain, Canvas, Add, Remove, Screenshot, Extras, Stamp,
+        Pointer, Image, All, Start, AddPage, AddVideo, ClearAll, DebugRedraw, AppearanceMenu, Pan, Scroll, Reset,
+        SelectAll, ZoomIn, ZoomOut,
+        Pen = Stroke, Line = Arrow, FillBucket = Fill, ImageStamp = Stamp, InkRecognition = HandwritingRecognition,
+        TextReco = HandwritingRecognition, KeyboardText = TextEdit,
+        /// <summary>
+        /// The outline of a freehand screenshot, drawn with the pen.
+        /// </summary>
+        Eilipse = Stroke
 
     }
     public enum ArrowEnds
     {
-        None, Start, End, Both
+        None, Start, End, Both,
+        EndArrow = End
     }
     public enum EraseMode
     {
         Stroke,
         Point,
-        Area
+        Area,
+        Item = Stroke,
+        Segment = Area
     }
     public enum KBShortCuts
     {
@@ -55,7 +73,8 @@ namespace LogicLayer
 
     public enum UnitType
     {
-        cm, mm, inch
+        cm, mm, inch,
+        Inch = inch
     }
     public enum Shape
 	{ 

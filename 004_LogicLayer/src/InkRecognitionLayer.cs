@@ -3,7 +3,6 @@ using TELVAREN.Tools.Maths;
 using ComponentLayer.Elements.Interface;
 using ComponentLayer.Elements;
 using ComponentLayer;
-using LogicLayer.Actions;
 using LogicLayer.ActionLayer;
 using LogicLayer.ActionLayer.Interface;
 using System.Timers;

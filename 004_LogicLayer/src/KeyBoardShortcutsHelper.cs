@@ -68,19 +68,4 @@ namespace LogicLayer
         }
     }
 
-
-
-
-    public enum KBShortCuts
-    {
-        none,
-        Copy,
-        Paste,
-        Cut,
-        Redo,
-        Undo,
-        Delete,
-        BackSpace
-
-    }
 }

@@ -56,13 +56,13 @@ namespace LogicLayer
                     // Picks the first free numbered name, e.g. IntelliSpaceProject0, then
                     // IntelliSpaceProject1 when the first one already exists.
                     int counter = 0;
-                    while (File.Exists(DefaultFolderPath + "/" + DefaultFolderName + counter.ToString() + "." + EFileTypeParser.Parse(EFileType.ePROJECT)))
+                    while (File.Exists(DefaultFolderPath + "/" + DefaultFolderName + counter.ToString() + "." + EFileTypeParser.Parse(EFileType.ePROJECT)[0]))
                     {
                         counter++;
                     }
 
                     // Goes through the setter, so the project extension rule applies here as well.
-                    Path = DefaultFolderPath + "/" + DefaultFolderName + counter.ToString() + "." + EFileTypeParser.Parse(EFileType.ePROJECT);
+                    Path = DefaultFolderPath + "/" + DefaultFolderName + counter.ToString() + "." + EFileTypeParser.Parse(EFileType.ePROJECT)[0];
                 }
                 return _Path;
             }
@@ -80,7 +80,7 @@ namespace LogicLayer
                     }
                     // A path whose extension does not match gets the project extension appended,
                     // e.g. "a.txt" becomes "a.txt." plus the project extension.
-                    _Path += "." + EFileTypeParser.Parse(EFileType.ePROJECT);
+                    _Path += "." + EFileTypeParser.Parse(EFileType.ePROJECT)[0];
                 }
             }
         }

@@ -1,10 +1,8 @@
 using System;
 using TELVAREN.Tools.Maths;
-using TELVAREN.Tools.UI;
 using ComponentLayer.Elements.Interface;
 using ComponentLayer.Elements;
 using ComponentLayer;
-using LogicLayer.Actions;
 using LogicLayer.ActionLayer.Interface;
 using LogicLayer.ActionLayer;
 using LogicLayer.Data;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ComponentLayer;
 using ComponentLayer.Elements.Interface;
 using TELVAREN.Tools.Maths;
 using ComponentLayer.Elements;

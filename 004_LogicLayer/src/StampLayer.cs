@@ -1,4 +1,3 @@
-using TELVAREN.Tools.Log;
 using TELVAREN.Tools.Maths;
 using ComponentLayer.Elements.Interface;
 using LogicLayer.ActionLayer.Interface;

@@ -1,6 +1,7 @@
 using System.Linq;
 using ComponentLayer.Elements.Interface;
 using LogicLayer.ActionLayer.Interface;
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using ComponentLayer.Attributes;
 

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LogicLayer.ActionLayer.Interface;
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using ComponentLayer.Elements.Interface;
-using LogicLayer.ActionLayer.UndoRedoAction;
 using ComponentLayer.Attributes;
 using ComponentLayer.Elements;
-using ComponentLayer.Elements.BaseElements.Shapes;
 
 namespace LogicLayer.ActionLayer
 {

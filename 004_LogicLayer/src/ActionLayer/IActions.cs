@@ -25,6 +25,13 @@ namespace LogicLayer
     }
 
     /// <summary>
+    /// The text tool: a tap opens its dialog on a new or an existing text.
+    /// </summary>
+    public interface ITextEditLayer
+    {
+    }
+
+    /// <summary>
     /// Settings of the arrow tool.
     /// </summary>
     public interface IArrowLayer

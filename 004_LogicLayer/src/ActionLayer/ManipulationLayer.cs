@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using ComponentLayer;
 using ComponentLayer.Attributes;

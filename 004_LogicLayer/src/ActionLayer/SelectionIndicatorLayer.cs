@@ -1,3 +1,4 @@
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using ComponentLayer;
 using ComponentLayer.Attributes;
