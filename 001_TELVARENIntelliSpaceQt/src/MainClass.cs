@@ -11,6 +11,7 @@ namespace TELVAREN.IntelliSpace.Qt
 		public static bool IsEmbedded;
 		public static void Main(string[] args)
 		{
+			Application.Init();
 			// The desktop window helper runs only when the app is standalone.
 			if (!IsEmbedded)
 				LinuxWindowManagerHelper.Start ();
@@ -30,6 +31,8 @@ namespace TELVAREN.IntelliSpace.Qt
 			buttonclick.Start();
 			// Blocks and runs the interface loop until it exits.
 			QtInterface.Instance.Run();
+			// The window is closed: the draw loop's thread ends too, so the program can end.
+			updateDraw.Stop();
 		}
 	}
 }

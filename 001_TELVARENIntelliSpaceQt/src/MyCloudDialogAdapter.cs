@@ -44,7 +44,7 @@ namespace TELVAREN.IntelliSpace.Qt
 						}
 						else
 						{
-							stream = ImageDownloader.Instance.GetImageDownloadStream(fileUrl, ref length);
+							stream = ImageDownloader.Instance.GetImageDownloadStream(fileUrl, out length);
 						}
 					}
 					catch (Exception ex)

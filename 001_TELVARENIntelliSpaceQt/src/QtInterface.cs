@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using ComponentLayer;
 using ComponentLayer.Attributes;
 using ComponentLayer.Elements.Interface;
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 
 namespace TELVAREN.IntelliSpace.Qt

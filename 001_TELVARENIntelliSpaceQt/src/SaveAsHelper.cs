@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using TELVAREN.Tools.Maths;
 using LogicLayer;
 using LogicLayer.Data.Persistence;
 using ComponentLayer;

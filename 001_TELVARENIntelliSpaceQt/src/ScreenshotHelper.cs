@@ -2,6 +2,7 @@ using ComponentLayer;
 using ComponentLayer.Attributes;
 using ComponentLayer.Elements;
 using ComponentLayer.Elements.Interface;
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using LogicLayer;
 using LogicLayer.Data;

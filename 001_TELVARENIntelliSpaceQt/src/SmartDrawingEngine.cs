@@ -1,4 +1,5 @@
 using System;
+using TELVAREN.Tools;
 using ComponentLayer;
 using ComponentLayer.Attributes;
 using ComponentLayer.Elements;
@@ -34,8 +35,8 @@ namespace TELVAREN.IntelliSpace.Qt
 
             IElementGroup changed = new ElementGroup();
             IElementGroup all = new ElementGroup();
-            all.Add(ProjectAdapter.Instance.CurrentPage);
-            all.Add(ProjectAdapter.Instance.TopCanvas);
+            all.Add(ProjectAdapter.Instance.CurrentPage, true);
+            all.Add(ProjectAdapter.Instance.TopCanvas, true);
             all.Execute((args) =>
                 {
                     if (args is ElementAdapter)
@@ -81,7 +82,7 @@ namespace TELVAREN.IntelliSpace.Qt
 															
 						
 							ElementGroup eGroup = new ElementGroup();
-							eGroup.Add(elementAdapter);				
+							eGroup.Add(elementAdapter, true);				
 							ERectangle dirtyRegion = new ERectangle
 								(eGroup.Position.X, eGroup.Position.Y, eGroup.Width, eGroup.Height);	
 							

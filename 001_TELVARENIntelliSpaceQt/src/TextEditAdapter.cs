@@ -8,6 +8,7 @@ using TELVAREN.Tools.Maths;
 
 using ComponentLayer;
 using ComponentLayer.Attributes;
+using ComponentLayer.Elements;
 using ComponentLayer.Elements.Interface;
 
 using LogicLayer;
@@ -100,7 +101,7 @@ namespace TELVAREN.IntelliSpace.Qt
 			EditedText = text;
 			if (EditedText == null) {
 				EditedText = new TextElement();
-				EditedText.Stroke = Settings.Instance.Stroke;
+				EditedText.Stroke = LogicLayer.Data.Settings.Instance.Stroke;
 				EditedText.Text = "Your text...";
 			}
 

@@ -1,5 +1,6 @@
 using ComponentLayer;
 using ComponentLayer.Attributes;
+using ComponentLayer.Elements;
 using ComponentLayer.Elements.Interface;
 
 using TELVAREN.Tools.Maths;

@@ -20,9 +20,17 @@ namespace IntelliSpace.Tests
         public static readonly string Folder0 = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "intellispace-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
         public readonly ElementGroup Top = new ElementGroup();
 
-        static TestProject()
+        /// <summary>
+        /// Call before the first project is made: projects and backups go to this run's folder.
+        /// </summary>
+        public static void UseTestFolder()
         {
             DefaultFolderPath = Folder0;
+        }
+
+        static TestProject()
+        {
+            UseTestFolder();
         }
 
         public TestProject() : base(new Factory()) { }

@@ -25,6 +25,11 @@ namespace ComponentLayer.Elements
 
         public PageBackgroundStyle BackGroundStyle { get; set; }
 
+        public ElementGroup()
+        {
+            BackGroundStyle = PageBackgroundStyle.None;
+        }
+
         public ImageElement BackGroundImage { get; set; }
 
         [XmlIgnore]

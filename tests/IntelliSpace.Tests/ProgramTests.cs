@@ -1,0 +1,69 @@
+using System.Linq;
+using ComponentLayer;
+using ComponentLayer.Elements.Interface;
+using LogicLayer;
+using LogicLayer.Data;
+using TELVAREN.IntelliSpace.Qt;
+using TELVAREN.Tools.Maths;
+using Xunit;
+
+namespace IntelliSpace.Tests
+{
+    /// <summary>
+    /// The program's singletons joined as MainClass joins them, on a fresh page for each test.
+    /// </summary>
+    public class Program
+    {
+        static bool Joined;
+
+        public static void Join()
+        {
+            if (!Joined)
+            {
+                TestProject.UseTestFolder();
+                Settings.Instance.StrokeThickness = 4.0;
+                Settings.Instance.Stroke = new EColor(255, 10, 10, 10);
+                Settings.Instance.Fill = new EColor(255, 10, 10, 10);
+                LayerFacade.Instance.Enable(ActionType.Pan);
+                ProjectAdapter.Instance.Folder.UpdateSource = LayerFacade.Instance;
+                Joined = true;
+            }
+            ProjectAdapter.Instance.NewPage();
+            LayerFacade.Instance.Enable(ActionType.Pointer);
+        }
+
+        public static IElementPage Page { get { return ProjectAdapter.Instance.CurrentPage; } }
+
+        /// <summary>
+        /// A pointer drag through the selection chain, as QtInterface hands pointer input on.
+        /// </summary>
+        public static void Drag(params double[] xy)
+        {
+            var chain = LayerFacade.Instance.Selection;
+            chain.PointerDown(0, new EVector(xy[0], xy[1]), null);
+            for (int i = 2; i < xy.Length - 2; i += 2) chain.PointerMove(0, new EVector(xy[i], xy[i + 1]), null);
+            chain.PointerUp(0, new EVector(xy[xy.Length - 2], xy[xy.Length - 1]), null);
+        }
+
+        public static void Tap(double x, double y) { Drag(x, y, x, y); }
+    }
+
+    public class ProgramTests
+    {
+        [Fact]
+        public void ThePenDrawsOneStrokeThroughTheJoinedLayers()
+        {
+            Program.Join();
+            LayerFacade.Instance.Enable(ActionType.Pen);
+            Program.Drag(100, 100, 150, 120, 200, 160, 260, 180);
+            var strokes = Program.Page.Children.OfType<IStrokeElement>().ToList();
+            Assert.Single(strokes);
+            var s = strokes[0];
+            var points = s.Transform.Transform(s.Points);
+            Assert.Equal("100/100", points.First().ToString());
+            Assert.Equal("260/180", points.Last().ToString());
+            Assert.Equal(4.0, s.StrokeThickness);
+            Assert.Equal("255,10,10,10", s.Stroke.ToString());
+        }
+    }
+}
