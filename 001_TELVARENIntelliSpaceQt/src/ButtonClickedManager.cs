@@ -413,7 +413,7 @@ namespace TELVAREN.IntelliSpace.Qt
 						break;
 					case ButtonType.StartArrowShape:
 						LastShapeAction = ActionType.Line;
-						LastArrowEnds = ArrowEnds.Start;
+						LastArrowEnds = ArrowEnds.End;
 						LastLineType = LineType.Straight;
 						LayerFacade.Instance.Enable(ActionType.Line, new ArrowArgsHelper(LastArrowEnds, LastLineType));
 						break;

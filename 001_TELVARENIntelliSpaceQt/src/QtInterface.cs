@@ -285,6 +285,8 @@ namespace TELVAREN.IntelliSpace.Qt
 				// returns IntPtr.Zero, or yields a zero size.
 				System.Threading.Thread.Sleep(300);
 				HasStarted = true;
+				// The window can be drawn on now: the draw loop starts and shows the page.
+				LayerFacade.Instance.TriggerStart();
 			};
 			worker.RunWorkerAsync();
 			Start();

@@ -26,6 +26,7 @@ namespace IntelliSpace.Tests
                 Settings.Instance.Fill = new EColor(255, 10, 10, 10);
                 LayerFacade.Instance.Enable(ActionType.Pan);
                 ProjectAdapter.Instance.Folder.UpdateSource = LayerFacade.Instance;
+                new ButtonClickedManager(new UpdateDrawConnector()).Start();
                 Joined = true;
             }
             ProjectAdapter.Instance.NewPage();
@@ -46,6 +47,17 @@ namespace IntelliSpace.Tests
         }
 
         public static void Tap(double x, double y) { Drag(x, y, x, y); }
+
+        /// <summary>
+        /// Raises a QtInterface callback as the window does.
+        /// </summary>
+        public static void Raise(string callback, params object[] args)
+        {
+            typeof(QtInterface).GetMethod(callback, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.Instance).Invoke(QtInterface.Instance, args);
+        }
+
+        public static void Button(ButtonType b) { Raise("ButtonClickedCB", (int)b); }
     }
 
     public class ProgramTests

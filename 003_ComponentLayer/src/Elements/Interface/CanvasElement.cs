@@ -24,17 +24,22 @@ namespace ComponentLayer.Elements.Interface
             get;
             set;
         }
+        private EColor _Stroke, _Fill;
+        /// <summary>
+        /// Stroke and Fill keep a copy of the colour they are given, so a colour shared with the
+        /// settings or another element never recolours this one later.
+        /// </summary>
         public virtual EColor Stroke
         {
-            get;
-            set;
+            get { return _Stroke; }
+            set { _Stroke = value == null ? null : value.Clone; }
         }
         public virtual bool IsTracked
         { get; set; }
         public virtual EColor Fill
         {
-            get;
-            set;
+            get { return _Fill; }
+            set { _Fill = value == null ? null : value.Clone; }
         }
         public virtual double StrokeThickness
         {
