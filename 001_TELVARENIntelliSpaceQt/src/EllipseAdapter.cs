@@ -14,7 +14,8 @@ namespace TELVAREN.IntelliSpace.Qt
 	public class EllipseAdapter : 
 	  ElementAdapter,
 	  IEllipseElement,
-  	IPathElement
+  	IPathElement,
+  	ISerializableElement
 	{
 		private EllipseElement InnerEllipse;
     public ComponentLayer.Elements.Interface.CanvasElement SerializableType { get { return InnerEllipse; } }

@@ -9,7 +9,7 @@ using LogicLayer;
 
 namespace TELVAREN.IntelliSpace.Qt
 {
-	public class ImageAdapter : ElementAdapter, IImageElement
+	public class ImageAdapter : ElementAdapter, IImageElement, ISerializableElement
 	{
 		public event EventHandler DataChanged;
 

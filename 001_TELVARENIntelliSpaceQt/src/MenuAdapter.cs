@@ -7,7 +7,7 @@ using LogicLayer;
 
 namespace TELVAREN.IntelliSpace.Qt
 {
-    public class MenuAdapter : ElementAdapter, ComponentLayer.Elements.Interface.IMenuElement
+    public class MenuAdapter : ElementAdapter, ComponentLayer.Elements.Interface.IMenuElement, ISerializableElement
     {
         MenuElement InnerMenuElement;
 
@@ -49,14 +49,13 @@ namespace TELVAREN.IntelliSpace.Qt
         {
             InnerMenuElement = menu;
             this.Header = menu.Header;
-            // The index refers to the full Children list, but the headers shown to the user
-            // include only the visible children. The two line up only while all children are
-            // visible.
+            // The index counts the entries shown, which are the visible children only.
             QtInterface.Instance.ContextMenuItemSelected += (object source, IndexSelectedEventArgs args) =>
             {
-                if (args.Index < Children.Count)
+                List<IMenuElement> shown = Children.FindAll(child => child.IsVisible);
+                if (args.Index < shown.Count)
                 {
-                    Children[args.Index].OnClick();
+                    shown[args.Index].OnClick();
                 }
                 LayerFacade.Instance.Deselect();
                 LayerFacade.Instance.Redraw();

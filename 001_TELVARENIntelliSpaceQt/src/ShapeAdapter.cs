@@ -16,7 +16,8 @@ namespace TELVAREN.IntelliSpace.Qt
   public class ShapeAdapter : 
     ElementAdapter,
     IPolygonElement,
-    IPathElement
+    IPathElement,
+    ISerializableElement
   {
     private ShapeElement InnerPoly;
     public ComponentLayer.Elements.Interface.CanvasElement SerializableType { get { return InnerPoly; } }

@@ -35,8 +35,8 @@ namespace TELVAREN.IntelliSpace.Qt
 
             IElementGroup changed = new ElementGroup();
             IElementGroup all = new ElementGroup();
-            all.Add(ProjectAdapter.Instance.CurrentPage, true);
-            all.Add(ProjectAdapter.Instance.TopCanvas, true);
+            all.Add(ProjectAdapter.Instance.CurrentPage);
+            all.Add(ProjectAdapter.Instance.TopCanvas);
             all.Execute((args) =>
                 {
                     if (args is ElementAdapter)
@@ -82,7 +82,7 @@ namespace TELVAREN.IntelliSpace.Qt
 															
 						
 							ElementGroup eGroup = new ElementGroup();
-							eGroup.Add(elementAdapter, true);				
+							eGroup.Add(elementAdapter);				
 							ERectangle dirtyRegion = new ERectangle
 								(eGroup.Position.X, eGroup.Position.Y, eGroup.Width, eGroup.Height);	
 							

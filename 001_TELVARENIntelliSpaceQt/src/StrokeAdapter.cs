@@ -16,7 +16,8 @@ namespace TELVAREN.IntelliSpace.Qt
   public class StrokeAdapter : 
     ElementAdapter,
     IStrokeElement,
-    IPathElement
+    IPathElement,
+    ISerializableElement
     
   {
     private int BezierCounter = 0;

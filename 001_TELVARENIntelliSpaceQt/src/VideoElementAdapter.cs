@@ -13,7 +13,7 @@ namespace TELVAREN.IntelliSpace.Qt
     /// three elements: an orange area, a play button (with handler for the button)
     /// and the name of the video.
     /// </summary>
-    public class VideoElementAdapter : ElementAdapter, IVideoElement
+    public class VideoElementAdapter : ElementAdapter, IVideoElement, ISerializableElement
     {
         /// <summary>
         /// Group which contains all other elements which belong to the video adapter.

@@ -68,8 +68,7 @@ namespace LogicLayer
 
         /// <summary>
         /// Each read builds a new plain ElementGroup, so the saved copy leaves out the page's
-        /// history and events. The children are listed virtually, so they keep this page as their
-        /// parent; the group saves each adapter as the element it wraps.
+        /// history and events. The group saves each adapter as the element it wraps.
         /// </summary>
         public CanvasElement SerializableType
         {
@@ -81,7 +80,7 @@ namespace LogicLayer
                 ele.BackGroundImage = BackGroundImage;
                 foreach (ICanvasElement c in Children)
                 {
-                    ele.Add(c, true);
+                    ele.Add(c);
                 }
                 return ele;
             }

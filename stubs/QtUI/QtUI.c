@@ -695,6 +695,14 @@ void QExit(void)
     if (loop) g_main_loop_quit(loop);
 }
 
+/* The trash widget is shown in the bottom-right corner of the window. */
+static gboolean place_trash(gpointer unused)
+{
+    say("trash widget at 1180,700");
+    if (widget_moved_cb) widget_moved_cb(0, 1, 1180, 700);
+    return G_SOURCE_REMOVE;
+}
+
 void Start(void)
 {
     ensure_screen();
@@ -703,6 +711,7 @@ void Start(void)
     say("window shown %dx%d", SCREEN_W, SCREEN_H);
     /* The window takes a moment to appear before it takes input. */
     not_before = g_get_monotonic_time() + 500 * 1000;
+    g_timeout_add(450, place_trash, NULL);
     g_thread_new("qtui-input", read_input, NULL);
     g_timeout_add(2, tick, NULL);
     g_main_loop_run(loop);

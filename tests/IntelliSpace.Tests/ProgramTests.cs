@@ -18,12 +18,12 @@ namespace IntelliSpace.Tests
 
         public static void Join()
         {
+            Settings.Instance.StrokeThickness = 4.0;
+            Settings.Instance.Stroke = new EColor(255, 10, 10, 10);
+            Settings.Instance.Fill = new EColor(255, 10, 10, 10);
             if (!Joined)
             {
                 TestProject.UseTestFolder();
-                Settings.Instance.StrokeThickness = 4.0;
-                Settings.Instance.Stroke = new EColor(255, 10, 10, 10);
-                Settings.Instance.Fill = new EColor(255, 10, 10, 10);
                 LayerFacade.Instance.Enable(ActionType.Pan);
                 ProjectAdapter.Instance.Folder.UpdateSource = LayerFacade.Instance;
                 new ButtonClickedManager(new UpdateDrawConnector()).Start();
@@ -42,11 +42,15 @@ namespace IntelliSpace.Tests
         {
             var chain = LayerFacade.Instance.Selection;
             chain.PointerDown(0, new EVector(xy[0], xy[1]), null);
-            for (int i = 2; i < xy.Length - 2; i += 2) chain.PointerMove(0, new EVector(xy[i], xy[i + 1]), null);
+            for (int i = 2; i < xy.Length; i += 2) chain.PointerMove(0, new EVector(xy[i], xy[i + 1]), null);
             chain.PointerUp(0, new EVector(xy[xy.Length - 2], xy[xy.Length - 1]), null);
         }
 
-        public static void Tap(double x, double y) { Drag(x, y, x, y); }
+        public static void Tap(double x, double y)
+        {
+            LayerFacade.Instance.Selection.PointerDown(0, new EVector(x, y), null);
+            LayerFacade.Instance.Selection.PointerUp(0, new EVector(x, y), null);
+        }
 
         /// <summary>
         /// Raises a QtInterface callback as the window does.

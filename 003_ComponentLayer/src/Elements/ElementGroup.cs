@@ -11,7 +11,9 @@ namespace ComponentLayer.Elements
     /// <summary>
     /// A group of elements. Its bounds are those of its children, its transform starts at their
     /// top-left corner, and every change made through that transform is applied to each child.
-    /// A real Add makes the group the child's parent; a virtual Add only lists the child.
+    /// A real Add makes the group the parent of a child that has none, while a child that already
+    /// stands on a page or in a group keeps its parent, so a group made only to draw, measure or
+    /// copy elements does not take them over; a virtual Add only lists the child.
     /// </summary>
     public class ElementGroup : CanvasElement, IElementGroup
     {
@@ -76,7 +78,7 @@ namespace ComponentLayer.Elements
         public override void Add(ICanvasElement e, bool virtually)
         {
             Children.Add(e);
-            if (!virtually) e.Parent = this;
+            if (!virtually && e.Parent == null) e.Parent = this;
         }
 
         public override void Insert(int index, ICanvasElement e)
