@@ -470,8 +470,20 @@ namespace TELVAREN.IntelliSpace.Qt
 			};
 		}
 
+		/// <summary>
+		/// The inverse of ToCanvas: the page, tool and colour are kept for the way back, and a
+		/// transparent page lies over the desktop.
+		/// </summary>
 		private void ToDesktop()
 		{
+			if (!IsDesktop) {
+				LastPage = ProjectAdapter.Instance.CurrentPage;
+				LastActionBeforeDesktop = LastAction;
+				LastColor = Settings.Instance.Stroke.Clone;
+				ProjectAdapter.Instance.CurrentPage = new ElementPage { Fill = EColor.Transparent };
+				LayerFacade.Instance.Redraw();
+				IsDesktop = true;
+			}
 		}
 
 		private void ToCanvas()

@@ -27,8 +27,12 @@ namespace TELVAREN.IntelliSpace.Qt
                 }
                 QtInterface.Instance.SaveBuffer(elementAdapter.Buffer, imgPath, "PNG");
             }
-            // This returns true even when the element is not an ElementAdapter and nothing has
-            // been written.
+            else if (e is IElementPage)
+            {
+                // A page is exported as SaveAllPages saves it.
+                SavePage(e, imgPath, "PNG");
+            }
+            // This returns true even for another element, when nothing has been written.
             return true;
         }
 
@@ -47,32 +51,37 @@ namespace TELVAREN.IntelliSpace.Qt
         public static void SaveAllPages(String dirName, String format, IElementPageFolder folder)
         {
             Directory.CreateDirectory(dirName);
-            QtInterface qtInterface = QtInterface.Instance;
-            ESize size = qtInterface.GetScreenSize();
             for (int i = 0; i < folder.Count; ++i)
             {
-                // Every page is rendered at screen size onto its own fill colour, regardless of
-                // the page's own extent.
-                IntPtr imgBuffer = qtInterface.CreateBuffer((int)size.Width, (int)size.Height, folder[i].Fill);
-                IntPtr imgContext = qtInterface.CreateContext(imgBuffer);
-                folder[i].Execute((e) =>
-                {
-                    if (e is ElementAdapter)
-                    {
-                        ElementAdapter ea = e as ElementAdapter;
-                        // Invalidate runs unconditionally, so every element is re-rendered before
-                        // it is composited.
-                        ea.Invalidate();
-                        qtInterface.DrawBuffer(imgContext, ea.Buffer, e.Transform.Angle,
-                                               e.Transform.ScaleX, e.Transform.ScaleY, e.Transform.Translation.X, e.Transform.Translation.Y);
-                    }
-				});
                 // Pages are numbered from 1. For example, the third page of folder "out" becomes
                 // out/Page3.png.
-                qtInterface.SaveBuffer(imgBuffer, dirName + "/" + "Page" + (i + 1) + "." + format, format);
-                // The buffer is released on each iteration of the loop.
-                qtInterface.DisposeBuffer(imgBuffer);
+                SavePage(folder[i], dirName + "/" + "Page" + (i + 1) + "." + format, format);
             }
+        }
+
+        private static void SavePage(ICanvasElement page, String path, String format)
+        {
+            QtInterface qtInterface = QtInterface.Instance;
+            ESize size = qtInterface.GetScreenSize();
+            // Every page is rendered at screen size onto its own fill colour, regardless of
+            // the page's own extent.
+            IntPtr imgBuffer = qtInterface.CreateBuffer((int)size.Width, (int)size.Height, page.Fill);
+            IntPtr imgContext = qtInterface.CreateContext(imgBuffer);
+            page.Execute((e) =>
+            {
+                if (e is ElementAdapter)
+                {
+                    ElementAdapter ea = e as ElementAdapter;
+                    // Invalidate runs unconditionally, so every element is re-rendered before
+                    // it is composited.
+                    ea.Invalidate();
+                    qtInterface.DrawBuffer(imgContext, ea.Buffer, e.Transform.Angle,
+                                           e.Transform.ScaleX, e.Transform.ScaleY, e.Transform.Translation.X, e.Transform.Translation.Y);
+                }
+            });
+            qtInterface.SaveBuffer(imgBuffer, path, format);
+            // The buffer is released for every page.
+            qtInterface.DisposeBuffer(imgBuffer);
         }
 
         public static String SaveProject(IElementPageFolder folder)

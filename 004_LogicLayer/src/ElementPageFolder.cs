@@ -50,8 +50,12 @@ namespace LogicLayer
                     {
                         PageSwitched(this, null);
                     }
-                    // Points the history connector, when present, at the new page so updates
-                    // follow the page switch.
+                    // Points the history connector at the new page so updates follow the page
+                    // switch; it is made here when the update source came before any page.
+                    if (Connector == null && Source != null)
+                    {
+                        Connect();
+                    }
                     if (Connector != null)
                     {
                         Connector.UpdateUser = CurrentPage.HistoryList;
@@ -63,20 +67,31 @@ namespace LogicLayer
 
         public IActionLayer UpdateSource
         {
+            get
+            {
+                return Source;
+            }
             set
             {
-                // The connector is created only when a current page exists; a value set before
-                // that is dropped.
+                // The connector is created when a current page exists, else as soon as one is
+                // set.
+                Source = value;
                 if (CurrentPage != null)
                 {
-                    Connector = new UpdateHistoryConnector(value);
-                    Connector.Start();
-                    Connector.UpdateUser = CurrentPage.HistoryList;
-                    Connector.Page = CurrentPage;
+                    Connect();
                 }
             }
         }
 
+        private void Connect()
+        {
+            Connector = new UpdateHistoryConnector(Source);
+            Connector.Start();
+            Connector.UpdateUser = CurrentPage.HistoryList;
+            Connector.Page = CurrentPage;
+        }
+
+        private IActionLayer Source;
         private IFactory InnerFactory;
         private UpdateHistoryConnector Connector;
 
@@ -202,6 +217,10 @@ namespace LogicLayer
 
         public virtual void Dispose()
         {
+            if (Connector != null)
+            {
+                Connector.Dispose();
+            }
             Children.Clear();
             InnerFactory = null;
         }

@@ -15,9 +15,9 @@ namespace LogicLayer
 
         IElementPage CurrentPage { get; set; }
         /// <summary>
-        /// Write only; sets the action layer used as the update source.
+        /// The action layer whose updates go into the pages' histories.
         /// </summary>
-        ActionLayer.IActionLayer UpdateSource { set; }
+        ActionLayer.IActionLayer UpdateSource { get; set; }
         void SelectPage(int index);
         void ClosePage(int index);
         void NewPage(IElementPage egroup);

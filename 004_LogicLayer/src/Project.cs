@@ -206,9 +206,15 @@ namespace LogicLayer
                 if (Folder != null && args.AddedElement != null)
                 {
                     // The old folder is emptied before it is replaced; the new folder is assigned
-                    // through the property so its page events are forwarded.
+                    // through the property so its page events are forwarded, and it takes over
+                    // the old folder's update source, so undo goes on working.
+                    ActionLayer.IActionLayer source = this.Folder.UpdateSource;
                     this.Folder.Dispose();
                     this.Folder = args.AddedElement as IElementPageFolder;
+                    if (source != null)
+                    {
+                        this.Folder.UpdateSource = source;
+                    }
                     return;
                 }
             }

@@ -532,9 +532,6 @@ void QOpenMessageDialog(const char *text) { say("message dialog: %s", text); }
 void QOpenRulerUnitDialog(void) { say("ruler unit dialog (answer: dialog 1 1 UNIT 0; 0 cm, 1 mm, 2 inch)"); }
 void QShowOpenFileDialog(const char *filter) { say("open file dialog: %s", filter); }
 void QShowSaveFileDialog(const char *filter) { say("save file dialog: %s", filter); }
-void QAddPage(void) { say("page added"); }
-void QRemoveLastPage(void) { say("last page removed"); }
-void QSetPageNumber(int no) { say("pages: %d", no); }
 void QSetCanvasVisible(int visible) { say("canvas visible: %d", visible); }
 void QActivateWindow(void) { say("window activated"); }
 void QHideContextMenu(void) { say("context menu hidden"); }
@@ -571,6 +568,39 @@ void QShowTextEditorConfigured(int x, int y, int r, int g, int b, const char *te
 {
     say("text editor at %d,%d colour %d,%d,%d font %s %d bold %d italic %d underline %d: %s",
         x, y, r, g, b, fontFamily ? fontFamily : "", pointSize, isBold, isItalic, isUnderline, text ? text : "");
+}
+
+/* The page list: a tab for each page, one of them current; the program follows the tab shown. */
+static int page_count = 1, page_current;
+
+static void select_page(int index)
+{
+    page_current = index;
+    say("page %d of %d shown", index + 1, page_count);
+    if (page_cb) page_cb(index);
+}
+
+static void add_page_tab(void)
+{
+    page_current = page_count++;
+    say("page added: %d pages", page_count);
+}
+
+void QAddPage(void) { add_page_tab(); }
+
+void QSetPageNumber(int no)
+{
+    page_count = no > 0 ? no : 1;
+    page_current = 0;
+    say("pages: %d", page_count);
+}
+
+/* Removing the last tab shows the tab that is current then. */
+void QRemoveLastPage(void)
+{
+    if (page_count > 1) page_count--;
+    say("last page removed: %d pages", page_count);
+    select_page(page_current < page_count ? page_current : page_count - 1);
 }
 
 /* A button is selected as if it were clicked: its action runs. */
@@ -619,9 +649,11 @@ static void handle(const char *line)
         if (sscanf(rest, "%lf %lf", &x, &y) == 2 && pointer_cb)
             pointer_cb(0, cmd[0] == 'd' ? 0 : cmd[0] == 'm' ? 1 : 2, x, y);
     } else if (!strcmp(cmd, "button") && sscanf(rest, "%d", &a) == 1) {
+        if (a == 3001) add_page_tab();
         if (button_cb) button_cb(a);
     } else if (!strcmp(cmd, "page") && sscanf(rest, "%d", &a) == 1) {
-        if (page_cb) page_cb(a);
+        if (a >= 0 && a < page_count) select_page(a);
+        else say("no page %d", a);
     } else if (!strcmp(cmd, "menu") && sscanf(rest, "%d", &a) == 1) {
         if (context_item_cb) context_item_cb(a);
     } else if (!strcmp(cmd, "color") && sscanf(rest, "%d %d %d %d", &a, &b, &c, &d) == 4) {
@@ -695,9 +727,11 @@ void QExit(void)
     if (loop) g_main_loop_quit(loop);
 }
 
-/* The trash widget is shown in the bottom-right corner of the window. */
-static gboolean place_trash(gpointer unused)
+/* When the window shows, its first page tab is selected and the trash widget is placed in the
+ * bottom-right corner. */
+static gboolean window_shown(gpointer unused)
 {
+    select_page(0);
     say("trash widget at 1180,700");
     if (widget_moved_cb) widget_moved_cb(0, 1, 1180, 700);
     return G_SOURCE_REMOVE;
@@ -711,7 +745,7 @@ void Start(void)
     say("window shown %dx%d", SCREEN_W, SCREEN_H);
     /* The window takes a moment to appear before it takes input. */
     not_before = g_get_monotonic_time() + 500 * 1000;
-    g_timeout_add(450, place_trash, NULL);
+    g_timeout_add(450, window_shown, NULL);
     g_thread_new("qtui-input", read_input, NULL);
     g_timeout_add(2, tick, NULL);
     g_main_loop_run(loop);

@@ -24,6 +24,8 @@ namespace IntelliSpace.Tests
             if (!Joined)
             {
                 TestProject.UseTestFolder();
+                // The window has started: drawing goes to the QtUI stand-in.
+                typeof(QtInterface).GetProperty("HasStarted").SetValue(QtInterface.Instance, true);
                 LayerFacade.Instance.Enable(ActionType.Pan);
                 ProjectAdapter.Instance.Folder.UpdateSource = LayerFacade.Instance;
                 new ButtonClickedManager(new UpdateDrawConnector()).Start();
