@@ -38,13 +38,20 @@ namespace IntelliSpace.Tests
         public static IElementPage Page { get { return ProjectAdapter.Instance.CurrentPage; } }
 
         /// <summary>
-        /// A pointer drag through the selection chain, as QtInterface hands pointer input on.
+        /// A pointer drag through the selection chain, as QtInterface hands pointer input on: a
+        /// move every 5 units along the lines between the points given.
         /// </summary>
         public static void Drag(params double[] xy)
         {
             var chain = LayerFacade.Instance.Selection;
             chain.PointerDown(0, new EVector(xy[0], xy[1]), null);
-            for (int i = 2; i < xy.Length; i += 2) chain.PointerMove(0, new EVector(xy[i], xy[i + 1]), null);
+            for (int i = 2; i < xy.Length; i += 2)
+            {
+                var from = new EVector(xy[i - 2], xy[i - 1]);
+                var step = new EVector(xy[i], xy[i + 1]).Sub(from);
+                int n = System.Math.Max(1, (int)(step.Length / 5));
+                for (int k = 1; k <= n; k++) chain.PointerMove(0, from.Add(step * ((double)k / n)), null);
+            }
             chain.PointerUp(0, new EVector(xy[xy.Length - 2], xy[xy.Length - 1]), null);
         }
 
