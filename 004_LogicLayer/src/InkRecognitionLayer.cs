@@ -26,7 +26,7 @@ namespace LogicLayer
 			:
 				base(selection, factory, project)
 		{
-			Reco = new MyScriptCDKHandwritingRecognition();
+			Reco = new Ink2TextHandwritingRecognition();
 			RecoTimer = new Timer();
 			RecoTimer.Elapsed += new ElapsedEventHandler(HandleRecoTimerElapsed);
 			RecoTimer.Interval = 2000;

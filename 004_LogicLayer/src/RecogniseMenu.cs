@@ -52,7 +52,7 @@ namespace LogicLayer
 		public RecogniseMenu(IProject factory)
 		{
 			this.Factory = factory;
-			Reco = new MyScriptCDKHandwritingRecognition();
+			Reco = new Ink2TextHandwritingRecognition();
 		}
 
 		public override void OnClick()

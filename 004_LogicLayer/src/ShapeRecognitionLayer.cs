@@ -66,6 +66,8 @@ namespace LogicLayer {
                             DrawHexagon(shape);
                             break;
                         default:
+                            // Nothing takes the stroke's place, so it stays.
+                            StrokeBuffer.MarkedDeleted = false;
                             Console.WriteLine("No Shape Found");
                             break;
                     }

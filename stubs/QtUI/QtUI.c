@@ -721,9 +721,11 @@ void QProcessEvents(void)
     nesting--;
 }
 
+/* The program closes the window: as when it is closed, the Exiting callback runs. */
 void QExit(void)
 {
     say("exit");
+    if (exiting_cb) exiting_cb();
     if (loop) g_main_loop_quit(loop);
 }
 

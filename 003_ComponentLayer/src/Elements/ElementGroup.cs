@@ -169,6 +169,19 @@ namespace ComponentLayer.Elements
         }
 
         /// <summary>
+        /// Marking a group for removal marks every element in it.
+        /// </summary>
+        public override bool MarkedDeleted
+        {
+            get { return base.MarkedDeleted; }
+            set
+            {
+                base.MarkedDeleted = value;
+                foreach (ICanvasElement c in Children) c.MarkedDeleted = value;
+            }
+        }
+
+        /// <summary>
         /// The page area the children cover, their stroke included; empty at the origin for no
         /// children.
         /// </summary>
