@@ -80,6 +80,8 @@ namespace TELVAREN.IntelliSpace.Qt
 				
 				settings.Stroke = LastColor;
 				settings.StrokeThickness = LastThickness;
+				// Tracking comes back on here too, for a full or cancelled screenshot.
+				facade.TrackChildren = true;
 				facade.Enable (ActionType.Pen);
 				
 				QtInterface.QSelectButton((int)ButtonType.Cursor);
