@@ -34,7 +34,7 @@ namespace LogicLayer
                 int count = 40;
                 try 
                 {
-                    string url = "http://203.0.113.10:8080/search/getResults";
+                    string url = Data.Settings.Instance.SearchAddress;
                     string strTest;
 
                     System.Diagnostics.Process p = new System.Diagnostics.Process();

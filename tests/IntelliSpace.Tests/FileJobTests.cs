@@ -141,6 +141,8 @@ namespace IntelliSpace.Tests
             BackupManager.Instance.StartBackups(ProjectAdapter.Instance);
             Thread.Sleep(300);
             BackupManager.Instance.StopBackups();
+            // A backup being written as the timer stops is let finish.
+            Thread.Sleep(100);
             var saved = (ElementGroup)XmlPersistence.Deserialize(Project.BackupPath);
             Assert.Equal(2, saved.Count);
             File.Delete(Project.BackupPath);

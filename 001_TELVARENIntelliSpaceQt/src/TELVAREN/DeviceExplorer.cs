@@ -23,18 +23,17 @@ namespace TELVAREN.VideoDev
     }
 
     /// <summary>
-    /// Lists the video4linux devices from the folder in which the kernel lists them: one folder
-    /// videoN for each device, holding the file "name"; its node is /dev/videoN.
+    /// Lists the video4linux devices from the folder in which the kernel lists them (the setting
+    /// VideoDeviceFolder): one folder videoN for each device, holding the file "name"; its node is
+    /// /dev/videoN.
     /// </summary>
     public class DeviceExplorer
     {
-        public static string DefaultDeviceFolder = "/sys/class/video4linux";
-
         public string DeviceFolder { get; set; }
 
         public DeviceExplorer()
         {
-            DeviceFolder = DefaultDeviceFolder;
+            DeviceFolder = LogicLayer.Data.Settings.Instance.VideoDeviceFolder;
         }
 
         /// <summary>

@@ -34,7 +34,21 @@ namespace LogicLayer.Data
             Stroke = EColor.Black;
             StrokeThickness = 2;
             Pen = PenStyle.PenNormal;
+            SearchAddress = Environment.GetEnvironmentVariable("INTELLISPACE_SEARCH_ADDRESS") ?? "http://203.0.113.10:8080/search/getResults";
+            VideoDeviceFolder = Environment.GetEnvironmentVariable("INTELLISPACE_VIDEO_DEVICES") ?? "/sys/class/video4linux";
         }
+
+        /// <summary>
+        /// The address of the image search service; the environment variable
+        /// INTELLISPACE_SEARCH_ADDRESS sets it at start.
+        /// </summary>
+        public string SearchAddress { get; set; }
+
+        /// <summary>
+        /// The folder in which the kernel lists the video devices; the environment variable
+        /// INTELLISPACE_VIDEO_DEVICES sets it at start.
+        /// </summary>
+        public string VideoDeviceFolder { get; set; }
 
 
         public event EventHandler FillChanged;
