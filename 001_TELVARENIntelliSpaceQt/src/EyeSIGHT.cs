@@ -105,7 +105,7 @@ namespace TELVAREN.IntelliSpace.Qt
 				YuvPointer = read_frame(Config);
 				// A pointer of -1 reports a capture error, while zero only means no frame is
 				// available.
-				if (YuvPointer.ToInt32() == -1) {
+				if (YuvPointer.ToInt64() == -1) {
 					CheckError(-1, "Capturing from EyeSIGHT failed!");
 				}
 				if (YuvPointer != IntPtr.Zero) {
@@ -143,7 +143,7 @@ namespace TELVAREN.IntelliSpace.Qt
 			// closed before the next try.
 			while (re == -1 && count <= 10) {
 				Config = open_device(DevPath);
-				if (Config.ToInt32() == -1) {
+				if (Config.ToInt64() == -1) {
 					this.CheckError(-1, "Could not open device.");
 				}
 
@@ -181,7 +181,7 @@ namespace TELVAREN.IntelliSpace.Qt
 						if (!IsPaused) {
 							lock (Lock) {
 								YuvPointer = read_frame(Config);
-								if (YuvPointer.ToInt32() == -1) {
+								if (YuvPointer.ToInt64() == -1) {
 									CheckError(-1, "Capturing from EyeSIGHT failed!");
 								}
 								if (YuvPointer != IntPtr.Zero) {
