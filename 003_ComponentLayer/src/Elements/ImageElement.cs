@@ -207,9 +207,9 @@ namespace ComponentLayer.Elements
                     }
                     string path = (stream as FileStream).Name;
                     _Path = path;
-                    // Any path containing "tmp" is deleted after loading; a failed delete is only
-                    // logged to the console.
-                    if (path.Contains("tmp"))
+                    // A file whose name contains "tmp", as the downloader names its files, is
+                    // deleted after loading; a failed delete is only logged to the console.
+                    if (System.IO.Path.GetFileName(path).Contains("tmp"))
                     {
                         try
                         {
