@@ -18,7 +18,7 @@ namespace LogicLayer
                 ICanvasElement e = root.Children[i];
                 if (!e.IsVisible || e.MarkedDeleted) continue;
                 IStrokeElement stroke = e as IStrokeElement;
-                if (handleStrokesAsFilled && stroke != null ? stroke.HitTestAsFilled(point) || e.HitTest(point) : e.HitTest(point))
+                if (e.HitTest(point) || (handleStrokesAsFilled && stroke != null && stroke.HitTestAsFilled(point)))
                 {
                     return e;
                 }
