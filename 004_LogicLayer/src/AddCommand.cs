@@ -42,7 +42,8 @@ namespace LogicLayer
         /// </summary>
         public static int Insert(ICanvasElement container, int index, ICanvasElement element)
         {
-            if (container.IndexOf(element) >= 0) return container.IndexOf(element);
+            int present = container.IndexOf(element);
+            if (present >= 0) return present;
             if (index < 0 || index > container.Count) index = container.Count;
             container.Insert(index, element);
             return index;
