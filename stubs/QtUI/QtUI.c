@@ -5,7 +5,9 @@
  * Drawing is real, on cairo and gdk-pixbuf: buffers are cairo image surfaces, paths are recorded
  * and drawn on a context, images are decoded and encoded. The window is a 1280x800 "screen"
  * surface: each drawing pass clears it to the page colour and background style and shows the
- * element buffers given to QDrawCanvas; the live ink is painted on it directly.
+ * element buffers given to QDrawCanvas; the live ink is painted on it directly. As a window shows
+ * on its display, what is painted is also shown on the X display named by $DISPLAY, in a window of
+ * the screen's size, once Start() has shown it.
  *
  * Input is text on standard input, one command a line, read while Start() runs a GLib main loop:
  *   down|move|up X Y, button N, page N, menu N, color A R G B,
@@ -14,6 +16,7 @@
  * What a person would see is printed on standard output as lines starting with "qtui:".
  */
 #include <cairo.h>
+#include <cairo-xlib.h>
 #include <gdk-pixbuf/gdk-pixbuf.h>
 #include <glib.h>
 #include <math.h>
@@ -418,6 +421,37 @@ static void ensure_screen(void)
     items = g_array_new(FALSE, FALSE, sizeof(Item));
 }
 
+/* The window on the X display: none when $DISPLAY names no display. */
+static Display *display;
+static cairo_surface_t *window_surface;
+
+static void open_window(void)
+{
+    display = XOpenDisplay(NULL);
+    if (!display) return;
+    int sc = DefaultScreen(display);
+    XSetWindowAttributes attributes = { .override_redirect = True };
+    Window w = XCreateWindow(display, RootWindow(display, sc), 0, 0, SCREEN_W, SCREEN_H, 0, CopyFromParent,
+                             InputOutput, CopyFromParent, CWOverrideRedirect, &attributes);
+    XMapRaised(display, w);
+    window_surface = cairo_xlib_surface_create(display, w, DefaultVisual(display, sc), SCREEN_W, SCREEN_H);
+}
+
+/* Shows the part x,y,w,h of the screen in the window; called with the screen locked. */
+static void show(double x, double y, double w, double h)
+{
+    if (!window_surface) return;
+    cairo_t *cr = cairo_create(window_surface);
+    cairo_rectangle(cr, x, y, w, h);
+    cairo_clip(cr);
+    cairo_set_operator(cr, CAIRO_OPERATOR_SOURCE);
+    cairo_set_source_surface(cr, screen, 0, 0);
+    cairo_paint(cr);
+    cairo_destroy(cr);
+    cairo_surface_flush(window_surface);
+    XFlush(display);
+}
+
 int QGetScreenSize(int *w, int *h)
 {
     *w = SCREEN_W;
@@ -481,6 +515,7 @@ void QUpdate(int x, int y, int w, int h)
         paint_transformed(cr, it->s, it->angle, it->sx, it->sy, it->tx, it->ty);
     }
     cairo_destroy(cr);
+    show(0, 0, SCREEN_W, SCREEN_H);
     g_mutex_unlock(&screen_lock);
 }
 
@@ -494,8 +529,11 @@ static void live_ink(double x0, double y0, double c1x, double c1y, double c2x, d
     set_pen(cr, thickness, penstyle);
     cairo_move_to(cr, x0, y0);
     cairo_curve_to(cr, c1x, c1y, c2x, c2y, x3, y3);
+    double x1, y1, x2, y2;
+    cairo_stroke_extents(cr, &x1, &y1, &x2, &y2);
     cairo_stroke(cr);
     cairo_destroy(cr);
+    show(x1, y1, x2 - x1, y2 - y1);
     g_mutex_unlock(&screen_lock);
 }
 
@@ -742,6 +780,9 @@ static gboolean window_shown(gpointer unused)
 void Start(void)
 {
     ensure_screen();
+    g_mutex_lock(&screen_lock);
+    open_window();
+    g_mutex_unlock(&screen_lock);
     lines = g_async_queue_new();
     loop = g_main_loop_new(NULL, FALSE);
     say("window shown %dx%d", SCREEN_W, SCREEN_H);
