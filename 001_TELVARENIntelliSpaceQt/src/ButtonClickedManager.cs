@@ -454,7 +454,9 @@ namespace TELVAREN.IntelliSpace.Qt
 						LayerFacade.Instance.Enable(ActionType.Pen);
 						Settings.Instance.Stroke.A = 100;
 						Settings.Instance.Pen = PenStyle.Highlighter;
-						Settings.Instance.StrokeThickness += 5;
+						if (!IsMarker) {
+							Settings.Instance.StrokeThickness += 5;
+						}
 						IsMarker = true;
 						break;
 					case ButtonType.PointerPaused:

@@ -63,7 +63,9 @@ namespace TELVAREN.IntelliSpace.Qt
         {
             ProjectAdapter.Instance.HasSaved = false;
 
-            if (args.Type == ActionType.AddPage
+            // A new page, or a fill of the page, is drawn again, as the page is no element that the
+            // drawing pass redraws.
+            if ((args.Type == ActionType.AddPage || args.Type == ActionType.Fill)
                 && args.SelectedElement is IElementPage)
             {
                 LayerFacade.Instance.Redraw();

@@ -174,8 +174,8 @@ namespace LogicLayer
 				if (Ends != ArrowEnds.None)
 				{
 					// Scales the direction vector so each head line is 15 units long; e.g. a
-					// 60-unit drag gives d = 0.25. A zero-length drag divides by zero.
-					double d = 15 / (Start.Sub(p)).Length;
+					// 60-unit drag gives d = 0.25.
+					double d = HeadScale(Start.Sub(p));
 					switch (Type)
 					{
 						case LineType.Straight:
@@ -205,10 +205,9 @@ namespace LogicLayer
 								if ((Ends == ArrowEnds.Start) || (Ends == ArrowEnds.Both))
 								{
 									// For bent lines the start head follows the horizontal leg, so
-									// its length is recomputed; a purely vertical drag makes it
-									// zero.
+									// its length is recomputed.
 									EVector h = (new EVector(p.X, Start.Y)).Sub(Start);
-									d = 15 / h.Length;
+									d = HeadScale(h);
 									EVector h2 = h.Rotate(30) * d + Start;
 									EVector h3 = h.Rotate(-30) * d + Start;
 									ArrowLine11[0] = Start.Clone;
@@ -219,7 +218,7 @@ namespace LogicLayer
 								if ((Ends == ArrowEnds.End) || (Ends == ArrowEnds.Both))
 								{
 									EVector h = p.Sub(new EVector(p.X, Start.Y));
-									d = 15 / h.Length;
+									d = HeadScale(h);
 									// Rotating the vertical leg by 150 degrees points the head
 									// lines back from the tip, 30 degrees either side of the leg.
 									EVector h2 = h.Rotate(150) * d + p;
@@ -234,6 +233,15 @@ namespace LogicLayer
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// The factor that makes a head line 15 units long along the leg given; a leg with no
+		/// length has a head with none either.
+		/// </summary>
+		private static double HeadScale(EVector leg)
+		{
+			return leg.Length > 0 ? 15 / leg.Length : 0;
 		}
 
 		private void CorrectArrow()

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using ComponentLayer;
 using ComponentLayer.Elements;
@@ -8,6 +10,7 @@ using LogicLayer;
 using LogicLayer.ActionLayer;
 using LogicLayer.Data;
 using TELVAREN.IntelliSpace.Qt;
+using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using Xunit;
 
@@ -33,11 +36,15 @@ namespace IntelliSpace.Tests
             Program.Drag(10, 10, 50, 50);
             Program.Button(ButtonType.MarkerPen);
             Program.Drag(10, 100, 50, 150);
+            // The marker again after the eraser is as wide as before.
+            Program.Button(ButtonType.Eraser);
+            Program.Button(ButtonType.MarkerPen);
+            Program.Drag(100, 100, 150, 150);
             Program.Button(ButtonType.NormalPen);
             Program.Drag(10, 200, 50, 250);
             var s = OnPage<IStrokeElement>();
-            Assert.Equal(new[] { 9.0, 14, 9 }, s.Select(e => e.StrokeThickness).ToArray());
-            Assert.Equal(new[] { "255,200,0,0", "100,200,0,0", "255,200,0,0" }, s.Select(e => e.Stroke.ToString()).ToArray());
+            Assert.Equal(new[] { 9.0, 14, 14, 9 }, s.Select(e => e.StrokeThickness).ToArray());
+            Assert.Equal(new[] { "255,200,0,0", "100,200,0,0", "100,200,0,0", "255,200,0,0" }, s.Select(e => e.Stroke.ToString()).ToArray());
             Assert.Equal(PenStyle.Highlighter, ((StrokeAdapter)s[1]).Pen);
         }
 
@@ -103,6 +110,51 @@ namespace IntelliSpace.Tests
             var legs = arrows[1].Children.Take(2).Cast<IStrokeElement>().Select(World).ToList();
             Assert.Equal("100/300 200/300", string.Join(" ", legs[0]));
             Assert.Equal("200/300 200/400", string.Join(" ", legs[1]));
+        }
+
+        /// <summary>
+        /// Drawing passes as the program's draw loop runs them, once the updates have been handled
+        /// (a pass that makes an element's buffer leaves the element for the next one); then the
+        /// screen's colour at x,y.
+        /// </summary>
+        static string DrawnAt(int x, int y)
+        {
+            while (GLib.MainContext.Iteration(false)) { }
+            var engine = new SmartDrawingEngine();
+            engine.Draw();
+            engine.Draw();
+            int size;
+            IntPtr png = QtInterface.Instance.ReadData(QtInterface.Instance.MakeScreenshot(new ERectangle(x, y, 1, 1)), out size);
+            byte[] bytes = new byte[size];
+            Marshal.Copy(png, bytes, 0, size);
+            IntPtr rgb = new Gdk.Pixbuf(bytes).Pixels;
+            return Marshal.ReadByte(rgb) + "," + Marshal.ReadByte(rgb, 1) + "," + Marshal.ReadByte(rgb, 2);
+        }
+
+        [Fact]
+        public void AnArrowWithALegOfNoLengthHasNoHeadAndDrawingGoesOn()
+        {
+            Program.Button(ButtonType.EndBentArrow);
+            Program.Drag(100, 500, 200, 500);
+            var points = OnPage<ElementGroup>().Single().Children.Cast<IStrokeElement>().SelectMany(World).ToList();
+            Assert.DoesNotContain(points, p => double.IsNaN(p.X) || double.IsNaN(p.Y));
+            Assert.Equal("200/500", points.Last().ToString());
+            QtInterface.Instance.ColorChangedCB(255, 1, 2, 200);
+            Program.Button(ButtonType.Pen);
+            Program.Drag(300, 520, 400, 520);
+            Assert.Equal("1,2,200", DrawnAt(350, 520));
+        }
+
+        [Fact]
+        public void AFillOfThePageIsDrawn()
+        {
+            Program.Button(ButtonType.Pen);
+            Program.Drag(100, 600, 200, 600);
+            QtInterface.Instance.ColorChangedCB(255, 250, 240, 0);
+            Program.Button(ButtonType.Fill);
+            Assert.Equal("255,255,255", DrawnAt(600, 650));
+            Program.Tap(600, 650);
+            Assert.Equal("250,240,0", DrawnAt(600, 650));
         }
 
         [Fact]

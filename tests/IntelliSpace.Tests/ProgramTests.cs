@@ -28,7 +28,9 @@ namespace IntelliSpace.Tests
                 typeof(QtInterface).GetProperty("HasStarted").SetValue(QtInterface.Instance, true);
                 LayerFacade.Instance.Enable(ActionType.Pan);
                 ProjectAdapter.Instance.Folder.UpdateSource = LayerFacade.Instance;
-                new ButtonClickedManager(new UpdateDrawConnector()).Start();
+                var updateDraw = new UpdateDrawConnector();
+                updateDraw.Start();
+                new ButtonClickedManager(updateDraw).Start();
                 Joined = true;
             }
             ProjectAdapter.Instance.NewPage();
