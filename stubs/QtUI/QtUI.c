@@ -572,7 +572,10 @@ void QShowOpenFileDialog(const char *filter) { say("open file dialog: %s", filte
 void QShowSaveFileDialog(const char *filter) { say("save file dialog: %s", filter); }
 void QSetCanvasVisible(int visible) { say("canvas visible: %d", visible); }
 void QActivateWindow(void) { say("window activated"); }
-void QHideContextMenu(void) { say("context menu hidden"); }
+/* The window answers only the context menu and the text editor that it shows. */
+static int menu_shown, editor_open;
+
+void QHideContextMenu(void) { menu_shown = 0; say("context menu hidden"); }
 void QShowCloudDialog(const char *keyword) { say("cloud dialog: %s", keyword); }
 void QLoadingCloudImageFinished(const char *url) { say("cloud image loaded: %s", url); }
 void QShowVideo(const char *url) { say("video: %s", url); }
@@ -597,6 +600,7 @@ void QSetContextMenu(char **items_, int length, int x, int y)
 {
     GString *s = g_string_new(NULL);
     for (int i = 0; i < length; i++) g_string_append_printf(s, " %d=%s", i, items_[i]);
+    menu_shown = 1;
     say("context menu at %d,%d:%s", x, y, s->str);
     g_string_free(s, TRUE);
 }
@@ -604,6 +608,7 @@ void QSetContextMenu(char **items_, int length, int x, int y)
 void QShowTextEditorConfigured(int x, int y, int r, int g, int b, const char *text, const char *fontFamily,
                                int pointSize, int isBold, int isItalic, int isUnderline)
 {
+    editor_open = 1;
     say("text editor at %d,%d colour %d,%d,%d font %s %d bold %d italic %d underline %d: %s",
         x, y, r, g, b, fontFamily ? fontFamily : "", pointSize, isBold, isItalic, isUnderline, text ? text : "");
 }
@@ -693,14 +698,18 @@ static void handle(const char *line)
         if (a >= 0 && a < page_count) select_page(a);
         else say("no page %d", a);
     } else if (!strcmp(cmd, "menu") && sscanf(rest, "%d", &a) == 1) {
-        if (context_item_cb) context_item_cb(a);
+        if (!menu_shown) say("no context menu shown: menu %d ignored", a);
+        else if (context_item_cb) context_item_cb(a);
     } else if (!strcmp(cmd, "color") && sscanf(rest, "%d %d %d %d", &a, &b, &c, &d) == 4) {
         if (color_cb) color_cb(a, b, c, d);
     } else if (!strcmp(cmd, "dialog") && sscanf(rest, "%d %d %d %d", &a, &b, &c, &d) == 4) {
         if (dialog_cb) dialog_cb(a, b, c, d);
+    } else if (!strcmp(cmd, "text") && !editor_open) {
+        say("no text editor open: text ignored");
     } else if (!strcmp(cmd, "text")) {
         char family[256];
         int size, bold, italic, underline, used = 0;
+        editor_open = 0;
         if (sscanf(rest, "%lf %lf %d %255s %d %d %d %n", &x, &y, &size, family, &bold, &italic, &underline, &used) >= 7 && text_cb)
             text_cb(rest + used, x, y, size, family, bold, italic, underline);
     } else if (!strcmp(cmd, "file")) {

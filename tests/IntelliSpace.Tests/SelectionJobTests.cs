@@ -109,6 +109,18 @@ namespace IntelliSpace.Tests
         }
 
         [Fact]
+        public void ATapOnTheTrashLeavesNothingSelectedAndTheNextDragMovesAnElement()
+        {
+            QtInterface.Instance.WidgetMovedCB(0, (int)PointerType.Move, 1000, 600);
+            Program.Tap(150, 150);
+            Program.Tap(1020, 620);
+            Assert.True(Rect.MarkedDeleted);
+            Assert.Null(Selected);
+            Program.Drag(450, 150, 450, 250);
+            Assert.Equal(200.0, Rect2.Transform.OffsetY);
+        }
+
+        [Fact]
         public void CopyAndPasteButtonsPlaceACopy()
         {
             Program.Tap(150, 150);

@@ -75,9 +75,12 @@ namespace LogicLayer.ActionLayer
                     if (Icon.HitTest(p))
                     {
                         SelectedElement.MarkedDeleted = true;
-                        // After a deletion the IsMoving flag is not cleared.
+                        IsMoving = false;
+                        BufferSelection = null;
                         base.PointerUp(id, p, source);
                         OnActionUpdate(ActionType.Trash, ActionState.Finish, SelectedElement);
+                        // Nothing stays selected, as after the Trash button.
+                        Deselect();
                         return;
                     }
                 }
