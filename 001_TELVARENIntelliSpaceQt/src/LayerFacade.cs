@@ -82,7 +82,9 @@ namespace TELVAREN.IntelliSpace.Qt
 			Selection = new ManipulationLayer(Selection, f_Adapter, ProjectAdapter.Instance);
 			Selection = new SelectionIndicatorLayer(Selection, f_Adapter, ProjectAdapter.Instance);
 			Selection = new ContextMenuLayer(Selection, CreateMenus());
-			Selection = new TrashbinLayer(Selection, new TrashWidgetAdapter(80, 80));
+			Selection = new TrashbinLayer(Selection, new TrashWidgetAdapter(80, 80, WidgetType.Trash));
+			MyCloudDialogAdapter dialog = new MyCloudDialogAdapter();
+			Selection = new MyCloudLayer(Selection, new TrashWidgetAdapter(80, 80, WidgetType.Cloud), ProjectAdapter.Instance, dialog);
 
 			// Tool layers are also kept in fields so they can be switched on and off while
 			// Selection keeps pointing at the outermost layer.
@@ -124,8 +126,6 @@ namespace TELVAREN.IntelliSpace.Qt
 
 			Arrow = new ArrowLayer(Selection, f_Adapter, ProjectAdapter.Instance);
 			Selection = Arrow;
-
-			MyCloudDialogAdapter dialog = new MyCloudDialogAdapter();
 
 			// ProjectLayer is added last and wraps the whole chain.
 			Selection = new ProjectLayer(Selection, ProjectAdapter.Instance);

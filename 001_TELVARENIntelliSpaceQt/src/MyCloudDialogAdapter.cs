@@ -147,12 +147,12 @@ namespace TELVAREN.IntelliSpace.Qt
 						List<string> list = new List<string> ();
 						
 						// Splits the results into three columns, each holding thumbnail;url pairs
-						// joined by ';'. With integer division, 10 results give 3 per column, and
-						// the last result is dropped.
+						// joined by ';'. Result j goes into column j % 3, so 10 results give 4, 3
+						// and 3, and a single result fills the first column.
 						for (int i = 0; i < 3; i ++)
 						{
 							list.Add("");
-							for (int j = tuples.Count / 3 * i; j < tuples.Count / 3 * (i + 1); j ++)
+							for (int j = i; j < tuples.Count; j += 3)
 							{
 								string divider = ";";
 								if (list[i] == "")

@@ -12,7 +12,7 @@
  * Input is text on standard input, one command a line, read while Start() runs a GLib main loop:
  *   down|move|up X Y, button N, page N, menu N, color A R G B,
  *   text X Y SIZE FAMILY BOLD ITALIC UNDERLINE WORDS..., file [PATH], dialog ID ACCEPTED RESULT ARG,
- *   cloud KEYWORD, pick URL, stamp PATH, widget X Y, wait MS, snap FILE.png, quit
+ *   cloud KEYWORD, pick URL, stamp PATH, widget [trash|cloud] X Y, wait MS, snap FILE.png, quit
  * What a person would see is printed on standard output as lines starting with "qtui:".
  */
 #include <cairo.h>
@@ -671,6 +671,18 @@ static gpointer read_input(gpointer unused)
     return NULL;
 }
 
+/* A widget moved, reported with its id (the program's WidgetType: 1 trash, 2 cloud) as a move. */
+static void move_widget(const char *name, double x, double y)
+{
+    int id = !strcmp(name, "trash") ? 1 : !strcmp(name, "cloud") ? 2 : 0;
+    if (!id) {
+        say("no widget %s", name);
+        return;
+    }
+    say("%s widget at %g,%g", name, x, y);
+    if (widget_moved_cb) widget_moved_cb(id, 1, x, y);
+}
+
 static void finish(void)
 {
     if (exiting_cb) exiting_cb();
@@ -720,8 +732,11 @@ static void handle(const char *line)
         if (cloud_pick_cb) cloud_pick_cb(rest);
     } else if (!strcmp(cmd, "stamp")) {
         if (stamp_cb) stamp_cb(rest);
-    } else if (!strcmp(cmd, "widget") && sscanf(rest, "%lf %lf", &x, &y) == 2) {
-        if (widget_moved_cb) widget_moved_cb(0, 1, x, y);
+    } else if (!strcmp(cmd, "widget")) {
+        /* widget [trash|cloud] X Y: the trash widget when none is named. */
+        char name[16] = "trash";
+        if (sscanf(rest, "%lf %lf", &x, &y) == 2 || sscanf(rest, "%15s %lf %lf", name, &x, &y) == 3)
+            move_widget(name, x, y);
     } else if (!strcmp(cmd, "wait") && sscanf(rest, "%d", &a) == 1) {
         not_before = g_get_monotonic_time() + (gint64)a * 1000;
     } else if (!strcmp(cmd, "snap")) {
@@ -776,13 +791,13 @@ void QExit(void)
     if (loop) g_main_loop_quit(loop);
 }
 
-/* When the window shows, its first page tab is selected and the trash widget is placed in the
- * bottom-right corner. */
+/* When the window shows, its first page tab is selected and the trash and cloud widgets are
+ * placed in the bottom-right corner. */
 static gboolean window_shown(gpointer unused)
 {
     select_page(0);
-    say("trash widget at 1180,700");
-    if (widget_moved_cb) widget_moved_cb(0, 1, 1180, 700);
+    move_widget("trash", 1180, 700);
+    move_widget("cloud", 1180, 600);
     return G_SOURCE_REMOVE;
 }
 

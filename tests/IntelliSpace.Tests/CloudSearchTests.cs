@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
+using ComponentLayer;
 using LogicLayer;
 using LogicLayer.Data;
 using SearchServer;
@@ -51,6 +53,70 @@ namespace IntelliSpace.Tests
             }
             Assert.NotNull(img);
             Assert.Equal(new[] { 90.0, 120 }, new[] { img.Width, img.Height });
+        }
+
+        [DllImport("libc")] static extern int dup(int fd);
+        [DllImport("libc")] static extern int dup2(int fd, int fd2);
+
+        /// <summary>
+        /// What the window shows (its qtui: lines on standard output) while the action runs, and
+        /// until the text waited for shows or 5 s have passed.
+        /// </summary>
+        static string Shown(string waitFor, Action action)
+        {
+            string path = Path.Combine(TestProject.Folder0, "shown.txt");
+            Directory.CreateDirectory(TestProject.Folder0);
+            string shown = "";
+            using (var file = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+            {
+                int saved = dup(1);
+                dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
+                try
+                {
+                    action();
+                    var watch = Stopwatch.StartNew();
+                    while (!shown.Contains(waitFor) && watch.ElapsedMilliseconds < 5000)
+                    {
+                        Thread.Sleep(50);
+                        using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                            shown = reader.ReadToEnd();
+                    }
+                }
+                finally
+                {
+                    dup2(saved, 1);
+                }
+            }
+            return shown;
+        }
+
+        string Image(string name) { return Server.SearchAddress.Replace("search/getResults", "images/" + name); }
+
+        [Fact]
+        public void ASearchWithOneResultListsIt()
+        {
+            string moon = Image("moon.png");
+            Assert.Contains("qtui: cloud images: " + moon + ";" + moon + " |  | \n", Shown("cloud images", () => Program.Raise("CloudSearchRequestedCB", "moon")));
+        }
+
+        [Fact]
+        public void TheCloudWidgetOpensTheDialogOnADoubleTapAndSearchesADroppedText()
+        {
+            QtInterface.Instance.WidgetMovedCB((int)WidgetType.Cloud, (int)PointerType.Move, 1000, 400);
+            Program.Button(ButtonType.Cursor);
+            Assert.Contains("qtui: cloud dialog: \n", Shown("cloud dialog", () => { Program.Tap(1040, 440); Program.Tap(1040, 440); }));
+
+            ITextElement text = new FactoryAdapter().NewText();
+            text.Text = "moon";
+            text.Transform.DoTranslate(300, 300);
+            ProjectAdapter.Instance.Add(text);
+            // A drawing pass measures the text.
+            text.Invalidate();
+            Thread.Sleep(60);
+            string shown = Shown("cloud images", () => { Program.Tap(305, 305); Program.Drag(305, 305, 1040, 440); });
+            Assert.Contains("qtui: cloud dialog: moon\n", shown);
+            Assert.Contains(Image("moon.png"), shown);
+            Assert.True(text.MarkedDeleted || !Program.Page.Children.Contains(text));
         }
 
         [Fact]

@@ -99,7 +99,7 @@ namespace IntelliSpace.Tests
         [Fact]
         public void TheTrashDeletesWhatIsDroppedOnItAndItsButtonDeletesTheSelection()
         {
-            QtInterface.Instance.WidgetMovedCB(0, (int)PointerType.Move, 1000, 600);
+            QtInterface.Instance.WidgetMovedCB((int)WidgetType.Trash, (int)PointerType.Move, 1000, 600);
             Program.Tap(150, 150);
             Program.Drag(150, 150, 1020, 620);
             Assert.True(Rect.MarkedDeleted);
@@ -111,7 +111,7 @@ namespace IntelliSpace.Tests
         [Fact]
         public void ATapOnTheTrashLeavesNothingSelectedAndTheNextDragMovesAnElement()
         {
-            QtInterface.Instance.WidgetMovedCB(0, (int)PointerType.Move, 1000, 600);
+            QtInterface.Instance.WidgetMovedCB((int)WidgetType.Trash, (int)PointerType.Move, 1000, 600);
             Program.Tap(150, 150);
             Program.Tap(1020, 620);
             Assert.True(Rect.MarkedDeleted);
