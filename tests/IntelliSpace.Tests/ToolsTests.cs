@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using TELVAREN.Tools;
 using TELVAREN.Tools.Maths;
 using Xunit;
@@ -90,6 +91,16 @@ namespace IntelliSpace.Tests
         {
             Assert.Equal(System.Math.PI, Angles.ToRadians(180), 9);
             Assert.Equal(45, Angles.ToDegrees(System.Math.PI / 4), 9);
+        }
+
+        [Fact]
+        public void TheFirstMACIsAnAddressOfThisMachine()
+        {
+            var addresses = System.IO.Directory.GetDirectories("/sys/class/net")
+                .Select(d => System.IO.File.ReadAllText(System.IO.Path.Combine(d, "address")).Trim().ToUpperInvariant());
+            string mac = InformationHelper.GetFirstMAC();
+            Assert.NotEqual("00:00:00:00:00:00", mac);
+            Assert.Contains(mac, addresses);
         }
     }
 }
