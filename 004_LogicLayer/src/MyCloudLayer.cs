@@ -112,9 +112,11 @@ namespace LogicLayer
                         {
                             CloudDialog.PerformSearch((temp as ITextElement).Text);
                             // The text element is removed once its text has been handed to the
-                            // search.
+                            // search, and the drag that brought it ends with nothing selected.
                             InnerProject.Delete(temp);
+                            base.PointerUp(id, p, source);
                             this.OnActionUpdate(ActionType.MyCloud, ActionState.Once, this.SelectedElement);
+                            Deselect();
                             return;
                         }
                     }

@@ -103,6 +103,9 @@ namespace IntelliSpace.Tests
         public void TheCloudWidgetOpensTheDialogOnADoubleTapAndSearchesADroppedText()
         {
             QtInterface.Instance.WidgetMovedCB((int)WidgetType.Cloud, (int)PointerType.Move, 1000, 400);
+            Program.Button(ButtonType.RectangleShape);
+            Program.Drag(500, 100, 600, 200);
+            var rect = Program.Page[0];
             Program.Button(ButtonType.Cursor);
             Assert.Contains("qtui: cloud dialog: \n", Shown("cloud dialog", () => { Program.Tap(1040, 440); Program.Tap(1040, 440); }));
 
@@ -117,6 +120,10 @@ namespace IntelliSpace.Tests
             Assert.Contains("qtui: cloud dialog: moon\n", shown);
             Assert.Contains(Image("moon.png"), shown);
             Assert.True(text.MarkedDeleted || !Program.Page.Children.Contains(text));
+            // The drop ends the drag, with nothing selected: the next drag moves only its own element.
+            Assert.Null(LayerFacade.Instance.Selection.SelectedElement);
+            Program.Drag(550, 150, 570, 250);
+            Assert.Equal("520/200", rect.Transform.Translation.ToString());
         }
 
         [Fact]
