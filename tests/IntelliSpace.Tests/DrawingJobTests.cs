@@ -146,19 +146,7 @@ namespace IntelliSpace.Tests
         }
 
         [Fact]
-        public void AFillOfThePageIsDrawn()
-        {
-            Program.Button(ButtonType.Pen);
-            Program.Drag(100, 600, 200, 600);
-            QtInterface.Instance.ColorChangedCB(255, 250, 240, 0);
-            Program.Button(ButtonType.Fill);
-            Assert.Equal("255,255,255", DrawnAt(600, 650));
-            Program.Tap(600, 650);
-            Assert.Equal("250,240,0", DrawnAt(600, 650));
-        }
-
-        [Fact]
-        public void FillFillsTheShapeUnderTheTap()
+        public void FillFillsTheShapeUnderTheTapAndThePageBesideIt()
         {
             Program.Button(ButtonType.RectangleShape);
             Program.Drag(100, 100, 200, 200);
@@ -168,6 +156,10 @@ namespace IntelliSpace.Tests
             var shape = OnPage<IPolygonElement>().Single();
             Assert.Equal("255,0,160,0", shape.Fill.ToString());
             Assert.Equal("255,255,255,255", Program.Page.Fill.ToString());
+            // A tap beside every element fills the page, which is drawn.
+            Assert.Equal("255,255,255", DrawnAt(600, 650));
+            Program.Tap(600, 650);
+            Assert.Equal("0,160,0", DrawnAt(600, 650));
         }
 
         [Fact]
