@@ -721,9 +721,10 @@ static void handle(const char *line)
     } else if (!strcmp(cmd, "text")) {
         char family[256];
         int size, bold, italic, underline, used = 0;
-        editor_open = 0;
-        if (sscanf(rest, "%lf %lf %d %255s %d %d %d %n", &x, &y, &size, family, &bold, &italic, &underline, &used) >= 7 && text_cb)
+        if (sscanf(rest, "%lf %lf %d %255s %d %d %d %n", &x, &y, &size, family, &bold, &italic, &underline, &used) >= 7 && text_cb) {
+            editor_open = 0;
             text_cb(rest + used, x, y, size, family, bold, italic, underline);
+        }
     } else if (!strcmp(cmd, "file")) {
         if (filename_cb) filename_cb(rest);
     } else if (!strcmp(cmd, "cloud")) {
