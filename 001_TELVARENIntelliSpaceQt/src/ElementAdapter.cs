@@ -48,20 +48,21 @@ namespace TELVAREN.IntelliSpace.Qt
 			this.IsVisible = this.Inner.IsVisible;
 			this.StrokeThickness = this.Inner.StrokeThickness;
 
+			TransformChangedEventHandler changed = (sender, angle, scalex, scaley, skewx, flip, originPoint) => HasChanged = true;
 			Inner.TransformChanged += (s, e) =>
 			{
 				if (TransformChanged != null)
 					TransformChanged(this, null);
 				
 				HasChanged = true;
-				// Adds one more handler every time the inner transform changes, so the handlers
-				// pile up.
-				Transform.TransformChanged += (sender, angle, scalex, scaley, skewx, flip, originPoint) => { HasChanged = true; };
+				// The handler follows the transform that is set, once however often it is set.
+				Transform.TransformChanged -= changed;
+				Transform.TransformChanged += changed;
 			};
 
 			// This subscribes to Inner.Transform, because the getter forwards to it, before the
 			// same transform is assigned back.
-			this.Transform.TransformChanged += (sender, angle, scalex, scaley, skewx, flip, originPoint) => HasChanged = true;
+			this.Transform.TransformChanged += changed;
 			this.Transform = Inner.Transform;
 		}
 

@@ -112,7 +112,7 @@ namespace TELVAREN.IntelliSpace.Qt
 					Marshal.Copy(YUV422toRGB888(Width, Height, YuvPointer), rgbArray, 0, Width * Height * 3);
 					Int32 mWidth;
 					Int32 mHeight;
-					QtInterface.Instance.LoadImage(rgbArray, "RGB24", 800, 600, out mWidth, out mHeight);
+					QtInterface.Instance.LoadImage(rgbArray, "RGB24", Width, Height, out mWidth, out mHeight);
 				}
 				return new Pixbuf (rgbArray, Colorspace.Rgb, false, 8, Width, Height, Width * 3);
 			}
@@ -157,6 +157,11 @@ namespace TELVAREN.IntelliSpace.Qt
 
 			Console.WriteLine (count);
 			CheckError(re, "Could not initialize device.");
+			// After the last failed attempt the device is already closed.
+			if (re == -1) {
+				Alive = false;
+				return;
+			}
 			re = start_capturing(Config);
 			if(re == -1)
 			{
@@ -169,6 +174,8 @@ namespace TELVAREN.IntelliSpace.Qt
 				if(camW < 160)
 				{
 					CheckError(re, "Could not start capturing from device.");
+					Alive = false;
+					return;
 				}
 				Play(camW, camH);
 				return;
@@ -224,6 +231,7 @@ namespace TELVAREN.IntelliSpace.Qt
 		public void Stop()
 		{
 			Alive = false;
+			IsPaused = false;
 		}
 		
 		public void Pause()

@@ -141,6 +141,15 @@ namespace TELVAREN.IntelliSpace.Qt
 		private void LoadImage ()
 		{
 			try {
+				string ext = "PNG";
+				// The format comes from the Path extension, so "a.jpg" gives "JPG"; no
+				// path gives "PNG".
+				if (!string.IsNullOrEmpty (Path))
+					ext = System.IO.Path.GetExtension (Path).Replace(".","").ToUpper();
+
+				// Project file paths are decoded as PNG.
+				if (ext == "CNP")
+					ext = "PNG";
 				// Without a native buffer, Data is decoded into a new one and its scaled size is
 				// taken.
 				if (this.Buffer == IntPtr.Zero)
@@ -148,15 +157,6 @@ namespace TELVAREN.IntelliSpace.Qt
 					if (this.Data != null && this.Data.Length > 0) {
 						
 							int width, height;
-							string ext = "PNG";
-							// The format comes from the Path extension, so "a.jpg" gives "JPG"; no
-							// path gives "PNG".
-							if (!string.IsNullOrEmpty (Path))
-								ext = System.IO.Path.GetExtension (Path).Replace(".","").ToUpper();
-
-							// Project file paths are decoded as PNG.
-							if (ext == "CNP")
-								ext = "PNG";
 							Buffer = QtInterface.Instance.LoadImage (Data, ext, MaxWidth, MaxHeight, out width, out height);
 							Width = width;
 							Height = height;
@@ -168,12 +168,17 @@ namespace TELVAREN.IntelliSpace.Qt
 					// transform.
 					QtInterface qi = QtInterface.Instance;
 					IntPtr cnt = qi.CreateContext (Buffer);
+					IntPtr pixbuf = IntPtr.Zero;
+					try {
 						int width, height;
-					IntPtr pixbuf = QtInterface.Instance.LoadImage (Data, System.IO.Path.GetExtension (Path).Replace(".", "").ToUpper(), MaxWidth, MaxHeight, out width, out height);
-					qi.DrawBuffer (cnt, pixbuf, Transform.Angle, Transform.ScaleX, Transform.ScaleY, Transform.OffsetX, Transform.OffsetY);
-					// The context is closed before it is disposed.
-					qi.CloseContext (cnt);
-					qi.DisposeContext (cnt);
+						pixbuf = QtInterface.Instance.LoadImage (Data, ext, MaxWidth, MaxHeight, out width, out height);
+						qi.DrawBuffer (cnt, pixbuf, Transform.Angle, Transform.ScaleX, Transform.ScaleY, Transform.OffsetX, Transform.OffsetY);
+					} finally {
+						// The context is closed before it is disposed; the decoded image is freed.
+						qi.CloseContext (cnt);
+						qi.DisposeContext (cnt);
+						qi.DisposeBuffer (pixbuf);
+					}
 				}
 			}
 			catch (Exception e) {

@@ -8,8 +8,7 @@ namespace TELVAREN.IntelliSpace.Qt
 		public MessageDialogHelper ()
 		{
 			QtInterface.Instance.DialogClosed+= (object source, DialogClosedEventArgs args) => {
-				// Only a RulerUnitDialog close clears IsOpen here.
-				if (args.Dialog == DialogType.RulerUnitDialog)
+				if (args.Dialog == DialogType.MessageDialog)
 				{
 					IsOpen = false;
 				}
@@ -21,8 +20,8 @@ namespace TELVAREN.IntelliSpace.Qt
 		/// </summary>
 		public void Open (string text)
 		{
-			QtInterface.QOpenMessageDialog(text);
 			IsOpen = true;
+			QtInterface.QOpenMessageDialog(text);
 			
 			while (IsOpen) QtInterface.QProcessEvents();
 		}

@@ -37,7 +37,7 @@ namespace TELVAREN.IntelliSpace.Qt
 					try
 					{
 						// The stream is loaded on the worker thread; on failure it stays null and
-						// is still passed on to InitImage.
+						// no image is added.
 						if (url.IsFile)
 						{
 							stream = ImageElement.MakeFileStream(fileUrl);
@@ -58,6 +58,10 @@ namespace TELVAREN.IntelliSpace.Qt
 					
 				bw.RunWorkerCompleted+= delegate(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e) {
 					Stream stream = e.Result as Stream;
+					if (stream == null) {
+						QtInterface.Instance.LoadingCloudImageFinished(fileUrl);
+						return;
+					}
 					ImageElement img = new ImageElement ();
 					bool isDocument = false;
 					

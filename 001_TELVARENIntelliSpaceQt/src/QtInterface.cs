@@ -235,6 +235,7 @@ namespace TELVAREN.IntelliSpace.Qt
 		public int NumDropInputs;
 		private int NumInputs;
 		private Stack<PointerEventArgs> PointerInputs = new Stack<PointerEventArgs>();
+		private Delegate[] Callbacks;
 
 		//constructor
 		private QtInterface ()
@@ -261,6 +262,9 @@ namespace TELVAREN.IntelliSpace.Qt
 			StringCBDelegate filenampePicked = new StringCBDelegate(this.FilenamePickedCB);
 			QuadIntCBDelegate dialogClosed = new QuadIntCBDelegate(this.DialogClosedCB);
 			TextEditFinishedCBDelegate textEditFinished = new TextEditFinishedCBDelegate(this.TextEditFinishedCB);
+			// Held for as long as the window runs, so the collector never frees what native code calls.
+			Callbacks = new Delegate[] { pointercb, widgetmovedcb, buttonclickedcb, pageselectedcb, contextItemSelectedcb, cloudsearchrequestedcb,
+				cloudimagepickedcb, stamppickedcb, exitingcb, colorChanged, filenampePicked, dialogClosed, textEditFinished };
 
 			//set callbacks
 			SetPointerCallback(Marshal.GetFunctionPointerForDelegate(pointercb));

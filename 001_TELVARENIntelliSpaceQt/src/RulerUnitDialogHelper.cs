@@ -27,10 +27,10 @@ namespace TELVAREN.IntelliSpace.Qt
 		/// </summary>
 		public void Open ()
 		{
-			QtInterface.QOpenRulerUnitDialog();
-			// Set after opening the dialog, so a close that is handled during QOpenRulerUnitDialog
-			// would be overwritten and the loop would not end.
+			// Set before opening the dialog, so a close that is handled during QOpenRulerUnitDialog
+			// ends the loop.
 			IsOpen = true;
+			QtInterface.QOpenRulerUnitDialog();
 			
 			while (IsOpen) QtInterface.QProcessEvents();
 		}

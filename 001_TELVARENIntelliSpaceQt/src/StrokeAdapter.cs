@@ -217,8 +217,8 @@ namespace TELVAREN.IntelliSpace.Qt
               @interface.CurveTo(_PainterPath,a0,a,b);
             }
             // Leftover points after the last curve are joined with straight lines. For example,
-            // with 7 points the offset is 2, so points 5 and 6 get LineTo.
-            int offset = (new_pnts.Count%3)+1;
+            // with 7 points the offset is 2, so points 5 and 6 get LineTo; with 8 only point 7.
+            int offset = (new_pnts.Count%2)+1;
             for (int i = new_pnts.Count - offset; i < new_pnts.Count; i++)
             {
               EVector c = new_pnts[i];

@@ -39,9 +39,8 @@ namespace TELVAREN
 		}
 		public static Cairo.Color ConverttoCairo(double A, double R, double G, double B)
 		{
-			// Expects 16-bit channels (0-65535): 65535 / 257 gives 255, so the result is still
-			// above 1.0 unless the input is first scaled down.
-			double factor = 1.0 / 257.0;
+			// Expects 16-bit channels (0-65535): 65535 gives 1.0.
+			double factor = 1.0 / 65535.0;
 			return new Cairo.Color((R * factor), (G * factor), (B * factor), (A * factor));
 		}
 		public static EColor Convert(Color brush)
@@ -53,9 +52,8 @@ namespace TELVAREN
 		}
 		public static EColor ConverttoEcolor(Cairo.Color brush)
 		{
-			double star = 1;
-			// Cairo channels run from 0.0 to 1.0, so with a factor of 1 each byte ends up as 0 or
-			// 1.
+			// Cairo channels run from 0.0 to 1.0, so 1.0 gives 255.
+			double star = 255;
 			return new EColor((byte)(brush.A * star), (byte)(brush.R * star), (byte)(brush.G * star), (byte)(brush.B * star));
 		}
 		public static EVector Convert(Point point)

@@ -41,6 +41,7 @@ namespace TELVAREN
 		{
 			// Stored so ProcessString can strip the title back out of the captured output line.
 			winName = windowname;
+			winID = null;
 			//Setting up starinfo for Linux/Mac
 			try
 			{
@@ -75,8 +76,7 @@ namespace TELVAREN
 		/// </summary>
 		void xwininfo_DataReceived(object sender, DataReceivedEventArgs e)
 		{
-			// Only the first non-empty line counts; winID is never reset, so a second call keeps
-			// the first result.
+			// Only the first non-empty line of each call counts.
 			if (e.Data != "" && winID == null)
 			{
 				winID = e.Data;
