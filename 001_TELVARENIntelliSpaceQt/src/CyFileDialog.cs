@@ -20,7 +20,10 @@ namespace TELVAREN.IntelliSpace.Qt
 		
 		private CyFileDialog ()
 		{
-			
+			QtInterface.Instance.FilenamePicked += delegate(object source, string text) 
+			{
+				PickedFilename = text;
+			};
 		}
 		
 		public string ShowOpenFileDialog(string filter)
@@ -46,11 +49,6 @@ namespace TELVAREN.IntelliSpace.Qt
 			{
 				QtInterface.QShowOpenFileDialog(filter);
 			}
-			QtInterface.Instance.FilenamePicked += delegate(object source, string text) 
-			{
-				PickedFilename = text;
-			};
- 
 			// Needed as we are not picking up the event on Linux
 			while (PickedFilename == null) {
 				// Pumps Qt events so the handler can run; the caller is blocked until a filename

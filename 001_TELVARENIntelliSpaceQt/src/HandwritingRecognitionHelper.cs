@@ -14,7 +14,8 @@ namespace TELVAREN.IntelliSpace.Qt
             info.FileName = "/bin/bash";
             // The script is resolved relative to the current working directory.
             info.Arguments = "reco_server_start.sh";
-            Process.Start(info);
+            Process server = Process.Start(info);
+            if (server != null) server.Dispose();
         }
 
         public static void StopRecognitionServer()
@@ -31,6 +32,7 @@ namespace TELVAREN.IntelliSpace.Qt
             // The method waits for killall to finish, so the old server has gone before a new one
             // is launched.
             process.WaitForExit();
+            process.Dispose();
         }
     }
 }

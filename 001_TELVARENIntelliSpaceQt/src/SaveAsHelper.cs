@@ -133,6 +133,7 @@ namespace TELVAREN.IntelliSpace.Qt
             {
                 Console.WriteLine(e.Message);
                 Console.WriteLine(e.StackTrace);
+                QtInterface.Instance.ShowMessageBox("Could not save: " + e.Message, false);
             }
             return "";
         }

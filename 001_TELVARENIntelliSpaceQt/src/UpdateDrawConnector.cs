@@ -20,12 +20,16 @@ namespace TELVAREN.IntelliSpace.Qt
 
         public UpdateDrawConnector()
         {
-            // After a stroke ends, drawing resumes after 500 ms if no new stroke has begun in the
-            // meantime.
+            // After a stroke ends, drawing resumes once, 500 ms after the last stroke ended, if no
+            // new stroke has begun in the meantime.
             StrokeTimer = new System.Timers.Timer(500);
+            StrokeTimer.AutoReset = false;
             StrokeTimer.Elapsed += (a, b) =>
             {
-                if (StrokeFinished) Engine.IsNowDrawing = false;
+                lock (StrokeTimer)
+                {
+                    if (StrokeFinished) Engine.IsNowDrawing = false;
+                }
             };
             Engine = new SmartDrawingEngine();
             UIThread = Thread.CurrentThread.ManagedThreadId;
@@ -85,13 +89,17 @@ namespace TELVAREN.IntelliSpace.Qt
             // Drawing is suppressed while a stroke is in progress.
             if (args.Type == ActionType.Stroke && args.State == ActionState.Before)
             {
-                StrokeFinished = false;
-                Engine.IsNowDrawing = true;
+                lock (StrokeTimer)
+                {
+                    StrokeFinished = false;
+                    Engine.IsNowDrawing = true;
+                }
             }
 
             if (args.Type == ActionType.Stroke && args.State == ActionState.After)
             {
                 StrokeFinished = true;
+                StrokeTimer.Stop();
                 StrokeTimer.Start();
             }
 
