@@ -30,6 +30,7 @@ namespace TELVAREN.Tools
                     errorForm.Error = Marshal.GetHRForException(e).ToString();
                     errorForm.ShowDialog();
                     userMessage = errorForm.UserMessage;
+                    errorForm.Dispose();
                 }
                 if ((errorForm != null) && (errorForm.Result == DialogResult.OK))
                 {

@@ -61,9 +61,9 @@ namespace TELVAREN.Tools
             if (list.Count == 4)
             {
                 TopLeft = (from k in (from k in list orderby k.X select k).Take(2) orderby k.Y select k).Take(1).First();
-                TopRight = (from k in (from k in list orderby k.X descending select k).Take(2) orderby k.Y select k).Take(1).First();
+                TopRight = (from k in (from k in list orderby k.X select k).Skip(2) orderby k.Y select k).Take(1).First();
                 BottomLeft = (from k in (from k in list orderby k.X select k).Take(2) orderby k.Y descending select k).Take(1).First();
-                BottomRight = (from k in (from k in list orderby k.X descending select k).Take(2) orderby k.Y descending select k).Take(1).First();
+                BottomRight = (from k in (from k in list orderby k.X select k).Skip(2) orderby k.Y descending select k).Take(1).First();
 
                 //Unskew
                 //Shifts the points left if unskewed incorrectly

@@ -9,9 +9,15 @@ namespace TELVAREN.Tools.Persistence
         {
             Stream fileStream = null;
             fileStream = File.Open(filename, FileMode.Create);
-            BinaryFormatter formatter = new BinaryFormatter();
-            formatter.Serialize(fileStream, obj);
-            fileStream.Close();
+            try
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(fileStream, obj);
+            }
+            finally
+            {
+                fileStream.Close();
+            }
         }
     }
 }

@@ -247,7 +247,7 @@ namespace Utils.Smoothing
         static public double[] AverageSmooth(IList<double[]> list, int amount)
         {
             double[] ret = new double[2];
-            if (list.Count > 1)
+            if (list.Count > 0)
             {
                 ret[0] = 0;
                 ret[1] = 0;
@@ -314,7 +314,7 @@ namespace Utils.Smoothing
         static public double[] AvgSmooth(IList<double[]> list, int amount)
         {
             double[] ret = new double[2];
-            if (list.Count > 1)
+            if (list.Count > 0)
             {
                 ret[0] = 0;
                 ret[1] = 0;
