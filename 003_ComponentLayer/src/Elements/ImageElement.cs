@@ -176,15 +176,15 @@ namespace ComponentLayer.Elements
         }
 
         /// <summary>
-        /// A length of -1 is used for file streams, where the length comes from the stream; other
-        /// streams need an explicit byte count.
+        /// A length of -1 reads the whole stream, as for file streams; otherwise that many bytes are
+        /// read, with progress reported.
         /// </summary>
         public void InitImage(Stream stream,long length, bool isEncoded)
         {
             if (stream != null)
             {
                 byte[] result = null;
-                if (stream is FileStream)
+                if (stream is FileStream || length < 0)
                 {
                     
                     if (isEncoded)
@@ -205,11 +205,12 @@ namespace ComponentLayer.Elements
                         stream.Read(result, 0, (int)stream.Length);
                         stream.Close();
                     }
-                    string path = (stream as FileStream).Name;
+                    // A stream with no file keeps the path given.
+                    string path = stream is FileStream ? (stream as FileStream).Name : _Path;
                     _Path = path;
                     // A file whose name contains "tmp", as the downloader names its files, is
                     // deleted after loading; a failed delete is only logged to the console.
-                    if (System.IO.Path.GetFileName(path).Contains("tmp"))
+                    if (stream is FileStream && System.IO.Path.GetFileName(path).Contains("tmp"))
                     {
                         try
                         {
