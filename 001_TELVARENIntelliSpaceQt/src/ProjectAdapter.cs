@@ -50,8 +50,12 @@ namespace TELVAREN.IntelliSpace.Qt
 			if (result != "") {
 				// A result of "plan" becomes "plan." plus the first extension listed for CNP.
 				this.Folder.Name = result + "." + EFileTypeParser.Parse(EFileType.CNP)[0];
-				base.Save (this.Folder.Name);
-				HasSaved = true;
+				try {
+					base.Save (this.Folder.Name);
+					HasSaved = true;
+				} catch (System.Exception e) {
+					QtInterface.Instance.ShowMessageBox("Could not save: " + e.Message, false);
+				}
 			}
 		}
 		

@@ -47,7 +47,10 @@ namespace LogicLayer
                     
                     // Blocks until curl closes its output. Only stdout is read, so a failed curl
                     // call returns whatever it printed, possibly empty, rather than null.
-                    return p1.StandardOutput.ReadToEnd();
+                    string output = p1.StandardOutput.ReadToEnd();
+                    p1.WaitForExit();
+                    p1.Dispose();
+                    return output;
                 }
                 catch (Exception ex)
                 {

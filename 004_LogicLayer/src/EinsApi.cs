@@ -53,6 +53,8 @@ namespace LogicLayer
                     // This blocks until curl closes its output. Only standard output is read.
                     // Empty output makes the parse below throw, which ends in an empty list.
                     strTest = p.StandardOutput.ReadToEnd(); 
+                    p.WaitForExit();
+                    p.Dispose();
                     Console.WriteLine("eins seach resp:" + strTest);
                     dynamic resp = JObject.Parse(strTest);
 

@@ -26,6 +26,7 @@ namespace LogicLayer
             : base()
         {
             HistoryList = new HistoryWorker();
+            Fill = EColor.White;
             if (egroup != null)
             {
                 if (egroup.Fill != null) this.Fill = egroup.Fill;
@@ -36,7 +37,6 @@ namespace LogicLayer
                     this.Add(e);
                 }
             }
-            Fill = EColor.White;
         }
         public void Select()
         {

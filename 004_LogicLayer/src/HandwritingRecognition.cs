@@ -71,6 +71,7 @@ namespace LogicLayer
 			// The native call writes into a fixed 1000-byte buffer, read back as an ANSI string.
 			int error = recognise(param.ToCharArray(), result);
 			var str = Marshal.PtrToStringAnsi(result);
+			Marshal.FreeHGlobal(result);
 			// A reply mentioning RecognizerContext is treated as an error even when the return
 			// code is zero.
 			if (error != 0 || str.Contains("RecognizerContext"))

@@ -43,38 +43,43 @@ namespace LogicLayer
 		void HandleRecoTimerElapsed(object sender, ElapsedEventArgs e)
 		{
 			RecoTimer.Stop();
-			try
+			// The buffer is held while it is recognised, so a stroke ending meanwhile waits and
+			// joins the next block.
+			lock (StrokeBuffer)
 			{
-				if (StrokeBuffer.Count > 0)
+				try
 				{
-					String[] recoResults = Reco.Recognise(StrokeBuffer);
-					if (recoResults != null && recoResults.Length > 0)
+					if (StrokeBuffer.Count > 0)
 					{
-						ITextElement text = Factory.NewText();
-						text.Text = recoResults[0];
-						text.Fill = LogicLayer.Data.Settings.Instance.Fill;
-						text.Transform = StrokeBuffer.Transform.Clone();
-						if (text != null)
+						String[] recoResults = Reco.Recognise(StrokeBuffer);
+						if (recoResults != null && recoResults.Length > 0)
 						{
-							text.NeedsInvalidate = true;
-						}
+							ITextElement text = Factory.NewText();
+							text.Text = recoResults[0];
+							text.Fill = LogicLayer.Data.Settings.Instance.Fill;
+							text.Transform = StrokeBuffer.Transform.Clone();
+							if (text != null)
+							{
+								text.NeedsInvalidate = true;
+							}
 
-						// Strokes are only marked deleted; removal is left to whoever handles the
-						// Finish update with the strokes and new text.
-						StrokeBuffer.Execute(args => { if (args != null) args.MarkedDeleted = true; });
-						base.OnActionUpdate(ActionType.HandwritingRecognition, ActionState.Finish,
-							new HandwritingRecognitionArgs(this.StrokeBuffer, text));
+							// Strokes are only marked deleted; removal is left to whoever handles the
+							// Finish update with the strokes and new text.
+							StrokeBuffer.Execute(args => { if (args != null) args.MarkedDeleted = true; });
+							base.OnActionUpdate(ActionType.HandwritingRecognition, ActionState.Finish,
+								new HandwritingRecognitionArgs(this.StrokeBuffer, text));
+						}
 					}
 				}
+				catch (Exception exc)
+				{
+					Console.WriteLine(exc.Message);
+					Console.WriteLine(exc.StackTrace);
+				}
+				// The buffer is emptied on success, failure and empty results alike, so strokes are
+				// never recognised twice.
+				StrokeBuffer.Clear();
 			}
-			catch (Exception exc)
-			{
-				Console.WriteLine(exc.Message);
-				Console.WriteLine(exc.StackTrace);
-			}
-			// The buffer is emptied on success, failure and empty results alike, so strokes are
-			// never recognised twice.
-			StrokeBuffer.Clear();
 		}
 
 		#region IActionLayer Members
@@ -99,7 +104,10 @@ namespace LogicLayer
 		{
 			if ((this.IsEnabled == true) && (CurrentStrokes.ContainsKey(id) == true))
 			{
-				this.StrokeBuffer.Add(this.CurrentStrokes[id]);
+				lock (StrokeBuffer)
+				{
+					this.StrokeBuffer.Add(this.CurrentStrokes[id]);
+				}
 
 				// Stop then Start restarts the full two-second wait from this stroke's end.
 				RecoTimer.Stop();

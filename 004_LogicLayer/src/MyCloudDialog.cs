@@ -127,6 +127,8 @@ namespace LogicLayer
 
         protected virtual void ArrangeResults()
         {
+            // The items of an earlier arrangement are replaced, not added to.
+            Thumbnails.Clear();
             int i = 0;
 			foreach ( MyCloudImageElement img in ResultBuffer )
 	        {
@@ -142,11 +144,13 @@ namespace LogicLayer
             OnArrangeFinished();
             
             // Thumbnails download one after another off the calling thread, and each finished item
-            // is reported on that worker thread.
+            // is reported on that worker thread. It goes through its own copy of the items, as a
+            // new search clears the list meanwhile.
+            MyCloudDialogItem[] items = Thumbnails.ToArray();
             BackgroundWorker bgWorker = new BackgroundWorker();
             bgWorker.DoWork += ( e, h ) =>
             {
-                foreach ( MyCloudDialogItem item in Thumbnails )
+                foreach ( MyCloudDialogItem item in items )
                 {
                     item.LoadThumb();
                     OnDownloadImageFinished(item);

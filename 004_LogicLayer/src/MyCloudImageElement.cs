@@ -87,8 +87,9 @@ namespace LogicLayer
                 bgWorker.RunWorkerCompleted += ( sender, e ) =>
                 {
                     // When the download failed, the result is a new error image rather than the
-                    // placeholder, so the placeholder the caller holds is never filled in.
+                    // placeholder; it takes the placeholder's place as the full image.
                     IImageElement trgt = e.Result as IImageElement;
+                    _FullImage = trgt;
                     // Set on the completed thread, after the download has finished.
                     trgt.Path = info.DownloadPath;
                     if ( FullDownloadFinished != null )

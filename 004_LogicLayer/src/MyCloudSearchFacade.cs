@@ -82,7 +82,6 @@ namespace LogicLayer
             // slices of 9, 9, 2, then empty lists.
             for (int i = 0; i < size; i++ )
             {
-                // Throws when the search returned null after a non-network error.
                 if (Start < Buffer.Count)
                 {
                     result.Add(Buffer[Start]);
@@ -130,7 +129,7 @@ namespace LogicLayer
             catch (System.Net.WebException e)
             {
                 // Network failures become an ApplicationException with a message meant for the
-                // user; other errors return null.
+                // user; other errors give no results.
                 throw new ApplicationException("Network problem occured! Please check your internet connection.");
             }
             catch(Exception e)
@@ -138,7 +137,7 @@ namespace LogicLayer
                 Console.WriteLine(e.Message);
                 Console.WriteLine(e.StackTrace);
             }
-            return null;
+            return new List<CloudImageInfo>();
         }
     }
 }

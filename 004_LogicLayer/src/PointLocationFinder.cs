@@ -61,9 +61,8 @@ namespace LogicLayer
             double t13P = CalculateTriangleArea(p1, p, p3);
             double t12P = CalculateTriangleArea(p1, p2, p);
 
-            // The point is inside when the three sub-areas add up to the whole. The check uses
-            // exact equality on doubles, so rounding can reject points that lie inside.
-            if (tP23 + t13P + t12P == tArea) return true;
+            // The point is inside when the three sub-areas add up to the whole, up to rounding.
+            if (tP23 + t13P + t12P - tArea < 1e-6) return true;
             return false;
         }
         /// <summary>
@@ -79,7 +78,7 @@ namespace LogicLayer
             double t13P = CalculateTriangleArea(p1, p, p3);
             double t12P = CalculateTriangleArea(p1, p2, p);
 
-            if(tP23 + t13P + t12P == tArea) return true;
+            if(tP23 + t13P + t12P - tArea < 1e-6) return true;
             return false;
         }
 

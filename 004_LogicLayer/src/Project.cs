@@ -76,10 +76,10 @@ namespace LogicLayer
                 {
                     if (!String.IsNullOrEmpty(ext))
                     {
-                        _Path.Replace(ext, "");
+                        _Path = _Path.Substring(0, _Path.Length - ext.Length - 1);
                     }
-                    // A path whose extension does not match gets the project extension appended,
-                    // e.g. "a.txt" becomes "a.txt." plus the project extension.
+                    // A path whose extension does not match gets the project extension in its
+                    // place, e.g. "a.txt" becomes "a." plus the project extension.
                     _Path += "." + EFileTypeParser.Parse(EFileType.ePROJECT)[0];
                 }
             }
@@ -265,9 +265,9 @@ namespace LogicLayer
             try
             {
                 // The folder is saved as a plain element group of the serializable form of each
-                // page. Any failure is only written to the console, so a save never throws to the
-                // caller.
-                XmlPersistence.Serialize(path, Folder.SerializableType);
+                // page, under Path, which carries the project extension. A failure is written to
+                // the console and passed on to the caller.
+                XmlPersistence.Serialize(Path, Folder.SerializableType);
             }
             catch (Exception e)
             {
@@ -278,6 +278,7 @@ namespace LogicLayer
                     Console.WriteLine(e.InnerException.Message);
                     Console.WriteLine(e.StackTrace);
                 }
+                throw;
             }
         }
 

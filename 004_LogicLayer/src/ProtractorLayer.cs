@@ -207,10 +207,10 @@ namespace LogicLayer
                     case 180:
                     case 270:
                     case 360:
-                        // 180, 270 and 360 run from the centre; 270 starts 20 below it so the
+                        // 180, 270 and 360 run from the centre; 270 starts 20 above it so the
                         // vertical tick clears the centre disc.
                         if (i == 270)
-                            line.AddPoint(new EVector(300, 320));
+                            line.AddPoint(new EVector(300, 280));
                         else
                             line.AddPoint(new EVector(300, 300));
                         break;
@@ -414,7 +414,7 @@ namespace LogicLayer
                 }
                 // Start is only set when the protractor claimed the press.
                 Start = p;
-                OnActionUpdate(ActionType.Ruler, ActionState.Start);
+                OnActionUpdate(ActionType.Protractor, ActionState.Start);
             }
             else
             {
@@ -470,7 +470,7 @@ namespace LogicLayer
                     // Each move is measured from the previous point, so rotation and translation
                     // are applied in increments.
                     Start = p;
-                    OnActionUpdate(ActionType.Ruler, ActionState.Start);
+                    OnActionUpdate(ActionType.Protractor, ActionState.Start);
                     return;
                 }
             }
@@ -499,6 +499,7 @@ namespace LogicLayer
                 // Closing needs both press and release on the close icon.
                 if (CloseIconPressed && CloseIcon.HitTest(p))
                 {
+                    CloseIconPressed = false;
                     IsEnabled = false;
                 }
                 else

@@ -39,6 +39,8 @@ namespace LogicLayer
                     proc.Start();
                     // Blocks until curl closes its output; the whole reply is read before parsing.
                     var result = proc.StandardOutput.ReadToEnd();
+                    proc.WaitForExit();
+                    proc.Dispose();
                     // Empty or non-JSON output throws here; the catch below logs it and an empty
                     // list is returned.
                     dynamic json = Newtonsoft.Json.Linq.JObject.Parse(result);

@@ -52,6 +52,8 @@ namespace LogicLayer
                         List<EVector> pointList = (args as IStrokeElement).Points;
                         ProcessListForInitialization(pointList);
                         ListNormalizer(pointList);
+                        RecognizedAs = Shape.None;
+                        IsFlipped = false;
                         EvaluateShape();
                     }
                 });
@@ -206,11 +208,11 @@ namespace LogicLayer
                 {
                     counterForBottomLeft++;
                 }
-                if (p.X >= Size.X / frac && p.Y <= Size.Y / frac)
+                if (p.X >= (frac - 1) * Size.X / frac && p.Y <= Size.Y / frac)
                 {
                     counterForTopRight++;
                 }
-                if (p.X >= Size.X / frac && p.Y >= (frac - 1) * Size.Y / frac)
+                if (p.X >= (frac - 1) * Size.X / frac && p.Y >= (frac - 1) * Size.Y / frac)
                 {
                     counterForBottomRight++;
                 }
@@ -331,12 +333,13 @@ namespace LogicLayer
         private void CheckForEllipse()
         {
             int columnCounter = 0;
+            PointLocationFinder.rebatePoints = 10;
             if (Size.X > 100 && Size.Y > 100)
             {
                 if (Size.X > Size.Y)
                 {
                     // Widens the ellipse band tolerance to a tenth of the longer side on larger
-                    // drawings. This value persists into later recognitions.
+                    // drawings; smaller ones keep the band of 10.
                     PointLocationFinder.rebatePoints = Size.X / 10;
                 }
                 else

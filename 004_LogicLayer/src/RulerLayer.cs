@@ -704,6 +704,7 @@ namespace LogicLayer
 				// cancels it.
 				if (CloseIconPressed && CloseIcon.HitTest(p))
 				{
+					CloseIconPressed = false;
 					IsEnabled = false;
 				}
 				else

@@ -245,13 +245,12 @@ namespace LogicLayer {
         }
 
         /// <summary>
-        /// Adds points one unit apart between start and end, inclusive. It counts down only when
-        /// both coordinates fall, and otherwise counts up. If start is above end on an axis, the
-        /// upward loop adds nothing.
+        /// Adds points one unit apart between start and end, inclusive. It counts down when
+        /// neither coordinate rises, and otherwise counts up.
         /// </summary>
         private void FillLine(IStrokeElement stroke, EVector start, EVector end) {
 
-            if (start.X > end.X && start.Y > end.Y) {
+            if (start.X >= end.X && start.Y >= end.Y) {
                 for (double i = start.X; i >= end.X; i--) {
                     // For a vertical run, X holds still and this inner loop gives one point per
                     // unit of Y. For a horizontal run, Y holds still.

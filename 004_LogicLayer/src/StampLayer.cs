@@ -66,9 +66,9 @@ namespace LogicLayer
 
 		public override void PointerMove(int id, EVector p, object source)
 		{
-			// While stamping is enabled, moves are swallowed so the inner layer never drags a
-			// selection that was not started.
-			if (!IsEnabled)
+			// While stamping, moves are swallowed so the inner layer never drags a selection that
+			// was not started; without a stamp file the inner layer had the down and gets them.
+			if (!(IsEnabled && Settings.Instance.StampPath != null && System.IO.File.Exists(Settings.Instance.StampPath)))
 				base.PointerMove(id, p, source);
 		}
 
@@ -76,7 +76,7 @@ namespace LogicLayer
 		{
 			// Matches PointerMove: the inner layer only sees the up event when it also received
 			// the down.
-			if (!IsEnabled)
+			if (!(IsEnabled && Settings.Instance.StampPath != null && System.IO.File.Exists(Settings.Instance.StampPath)))
 				base.PointerUp(id, p, source);
 		}
 	}

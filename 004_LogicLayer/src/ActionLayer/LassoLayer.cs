@@ -149,7 +149,7 @@ namespace LogicLayer.ActionLayer
             {
                 LassoSelection.Clear();
                 // detect selection
-                List<ICanvasElement> hits = HitTester.IntersectsWith(Lasso.Points);
+                List<ICanvasElement> hits = HitTester.IntersectsWith(Lasso.Points).FindAll(hit => !(hit is IElementPage));
                 // Pages are kept out of the group so a lasso never gathers the page that holds the
                 // elements.
                 if (hits.Count > 1)

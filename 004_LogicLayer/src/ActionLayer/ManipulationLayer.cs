@@ -293,9 +293,8 @@ namespace LogicLayer.ActionLayer
                 TELVAREN.Tools.Maths.EVector startCenter = absCenter.Sub(StartDrag[id]);
 
                 // The ratio compares distances from the centre. Moving from 50 px to 60 px away
-                // scales by 1.2. If the previous point sat exactly on the centre, the divisor is
-                // zero.
-                double ratio = updatedCenter.Length / startCenter.Length;
+                // scales by 1.2. From the centre itself no ratio can be told, so nothing scales.
+                double ratio = startCenter.Length == 0 ? 1 : updatedCenter.Length / startCenter.Length;
                 ScaleThumb.Transform = new ETransform().DoTranslate(p.Sub(new TELVAREN.Tools.Maths.EVector(ScaleThumb.Width / 2, ScaleThumb.Height / 2)));
                 ScaleElement(ratio, absCenter, SelectedElement);
             }
@@ -361,9 +360,7 @@ namespace LogicLayer.ActionLayer
 
             if (Math.Abs(angle) > MINANGLE)
             {
-                // This rotates SelectedElement even when another element is passed in, while the
-                // event reports the passed element.
-                SelectedElement.Transform.DoRotate(angle, absCenter);
+                element.Transform.DoRotate(angle, absCenter);
                 OnActionUpdate(ActionType.Manipulation, ActionState.Change, element, element.Transform);
                 return true;
             }

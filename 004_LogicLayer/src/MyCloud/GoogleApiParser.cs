@@ -13,9 +13,9 @@ namespace LogicLayer.MyCloud
     {
         public static List<CloudImageInfo> ParseImages(string jsonImages)
         {
-            // Every "$", "+" and "-" is dropped before matching, so these characters are gone from
-            // every URL, title and size that follows.
-            jsonImages = jsonImages.Replace("$", "").Replace("+", "").Replace("-", "");
+            // Every "$" and "+" is dropped before matching, so these characters are gone from every
+            // URL, title and size that follows.
+            jsonImages = jsonImages.Replace("$", "").Replace("+", "");
             List<CloudImageInfo> output = new List<CloudImageInfo>();
             Regex UnescapedUrlRegex = new Regex("\"+unescapedUrl+\":\"+http://([/a-zA-Z0-9\\-]*\\.)+([/a-zA-Z0-9\\?\\\\_:%\\-\\.])*", RegexOptions.IgnoreCase);
             Regex WidthRegex = new Regex("\"+width+\":\"[0-9]+");

@@ -52,6 +52,13 @@ namespace LogicLayer.MyCloud
             // The file is opened only after wget has exited, so it is not read while still being
             // written.
             downloadProcess.WaitForExit();
+            bool downloaded = downloadProcess.ExitCode == 0;
+            downloadProcess.Dispose();
+            if (!downloaded)
+            {
+                System.IO.File.Delete(destination);
+                throw new System.Net.WebException("Could not download " + url);
+            }
 
             // The caller owns the returned stream and must close it. The file stays on disk.
             System.IO.FileStream fs = new System.IO.FileStream(destination, System.IO.FileMode.Open);

@@ -17,9 +17,10 @@ namespace LogicLayer.Data.Persistence
         public static void Serialize(string filename, CanvasElement obj)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(CanvasElement));
-            StreamWriter writer = new StreamWriter(filename);
-            serializer.Serialize(writer, obj);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(filename))
+            {
+                serializer.Serialize(writer, obj);
+            }
         }
 
         public static object Deserialize(string filename) {
@@ -27,11 +28,10 @@ namespace LogicLayer.Data.Persistence
             if (File.Exists(filename))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(CanvasElement));
-                StreamReader reader = new StreamReader(filename);
-                object obj = serializer.Deserialize(reader);
-                reader.Close();
-
-                return obj;
+                using (StreamReader reader = new StreamReader(filename))
+                {
+                    return serializer.Deserialize(reader);
+                }
             }
 
             return null;
