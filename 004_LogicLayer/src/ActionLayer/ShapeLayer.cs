@@ -156,14 +156,15 @@ namespace LogicLayer.ActionLayer
                     }
                     else if (Type == ShapeType.Star)
                     {
-                        // The weights measure from vertex 5 toward endpos, so a drag to the left
-                        // gives the mirrored hexagon.
+                        // The direction is read before the vertices change. It swaps the 0.25/0.75
+                        // weights when the drag goes left.
+                        bool isLeft = CurrentPolygon[5].X > CurrentPolygon[2].X;
                         CurrentPolygon[5] = new TELVAREN.Tools.Maths.EVector(CurrentPolygon[5].X, (CurrentPolygon[1].Y + endpos.Y) * 0.5);
-                        CurrentPolygon[0] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * 0.25, CurrentPolygon[0].Y);
-                        CurrentPolygon[1] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * 0.75, CurrentPolygon[1].Y);
+                        CurrentPolygon[0] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * (isLeft ? 0.75 : 0.25), CurrentPolygon[0].Y);
+                        CurrentPolygon[1] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * (isLeft ? 0.25 : 0.75), CurrentPolygon[1].Y);
                         CurrentPolygon[2] = new TELVAREN.Tools.Maths.EVector(endpos.X, (CurrentPolygon[1].Y + endpos.Y) * 0.5);
-                        CurrentPolygon[3] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * 0.75, endpos.Y);
-                        CurrentPolygon[4] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * 0.25, endpos.Y);
+                        CurrentPolygon[3] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * (isLeft ? 0.25 : 0.75), endpos.Y);
+                        CurrentPolygon[4] = new TELVAREN.Tools.Maths.EVector((CurrentPolygon[5].X + endpos.X) * (isLeft ? 0.75 : 0.25), endpos.Y);
 
                     }
                 }
