@@ -7,6 +7,7 @@ using System.Threading;
 using ComponentLayer;
 using LogicLayer;
 using LogicLayer.Data;
+using LogicLayer.MyCloud;
 using SearchServer;
 using TELVAREN.IntelliSpace.Qt;
 using Xunit;
@@ -53,6 +54,11 @@ namespace IntelliSpace.Tests
             }
             Assert.NotNull(img);
             Assert.Equal(new[] { 90.0, 120 }, new[] { img.Width, img.Height });
+
+            // An image that cannot be downloaded is not put on the page.
+            Assert.Throws<System.Net.WebException>(() => { long length; ImageDownloader.Instance.GetImageDownloadStream(Image("none.png"), out length); });
+            Shown("cloud image loaded", () => Program.Raise("CloudImagePickedCB", Image("none.png")));
+            Assert.Single(Program.Page.Children.OfType<ImageAdapter>());
         }
 
         [DllImport("libc")] static extern int dup(int fd);
@@ -138,6 +144,7 @@ namespace IntelliSpace.Tests
             Assert.Empty(facade.Next());
             facade.Keyword = "moon";
             Assert.Equal("The moon at night", facade.Next().Single().Title);
+            Assert.Equal("http://my-host.example/a-b.png", GoogleApiParser.ParseImages("\"unescapedUrl\":\"http://my-host.example/a-b.png\"").Single().Url);
         }
 
         [Fact]

@@ -188,6 +188,13 @@ namespace IntelliSpace.Tests
         }
 
         [Fact]
+        public void AnImageReadsAStreamOfNoFileWhole()
+        {
+            var bytes = File.ReadAllBytes(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "res", "play.png"));
+            Assert.Equal(bytes, new ImageElement(new MemoryStream(bytes), null).Data);
+        }
+
+        [Fact]
         public void FileTypesMapBothWays()
         {
             Assert.Equal("cnp", EFileTypeParser.Parse(EFileType.ePROJECT)[0]);

@@ -46,6 +46,13 @@ namespace IntelliSpace.Tests
                 Assert.InRange(rgb[at], 180, 255);
                 Assert.InRange(rgb[at + 1], 0, 90);
                 Assert.InRange(rgb[4], 60, 120);
+
+                // Paused, then closed, the camera opens again.
+                EyeSIGHT.Instance.Pause();
+                EyeSIGHT.Instance.Stop();
+                System.Threading.Thread.Sleep(500);
+                EyeSIGHT.Instance.Play(320, 240);
+                Assert.True(EyeSIGHT.Instance.IsPlaying);
             }
             finally
             {

@@ -90,6 +90,11 @@ namespace IntelliSpace.Tests
             var e = OnPage<IEllipseElement>().Single();
             Assert.Equal(new[] { 30.0, 20 }, new[] { e.RadiusX, e.RadiusY });
             Assert.Equal("470/80", e.Transform.Translation.ToString());
+            // Drawn to the left, the hexagon is the mirror of one drawn to the right.
+            Program.Button(ButtonType.HexagonShape);
+            Program.Drag(700, 100, 660, 140);
+            var hex = OnPage<IPolygonElement>().Last();
+            Assert.Equal("690/100 670/100 660/120 670/140 690/140 700/120", string.Join(" ", hex.Transform.Transform(hex.Points)));
         }
 
         [Fact]
@@ -129,6 +134,20 @@ namespace IntelliSpace.Tests
             Marshal.Copy(png, bytes, 0, size);
             IntPtr rgb = new Gdk.Pixbuf(bytes).Pixels;
             return Marshal.ReadByte(rgb) + "," + Marshal.ReadByte(rgb, 1) + "," + Marshal.ReadByte(rgb, 2);
+        }
+
+        [Fact]
+        public void AStrokeOfEightPointsEndsOnItsLastWithoutTurningBack()
+        {
+            var stroke = new FactoryAdapter().NewStroke();
+            stroke.Stroke = new EColor(255, 1, 2, 200);
+            stroke.StrokeThickness = 4;
+            var xy = new double[] { 100, 600, 120, 600, 140, 600, 160, 600, 180, 600, 300, 600, 300, 650, 300, 700 };
+            for (int i = 0; i < xy.Length; i += 2) stroke.Points.Add(new EVector(xy[i], xy[i + 1]));
+            ProjectAdapter.Instance.Add(stroke);
+            // The curves cut the corner at (300,600); the last line runs on to (300,700).
+            Assert.Equal("1,2,200", DrawnAt(300, 690));
+            Assert.NotEqual("1,2,200", DrawnAt(299, 603));
         }
 
         [Fact]
@@ -174,6 +193,10 @@ namespace IntelliSpace.Tests
             var img = OnPage<IImageElement>().First();
             Assert.Equal(path, img.Path);
             Assert.Equal(300 - img.Width / 2, img.Transform.OffsetX);
+            // Without its file the stamp stamps nothing, and a drag moves what it holds.
+            System.IO.File.Delete(path);
+            Program.Drag(300, 200, 400, 200);
+            Assert.Equal(400 - img.Width / 2, img.Transform.OffsetX);
         }
 
         [Fact]

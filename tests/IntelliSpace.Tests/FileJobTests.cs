@@ -67,8 +67,11 @@ namespace IntelliSpace.Tests
         public void ASavedProjectOpensWithItsPagesDrawable()
         {
             TwoPages();
+            Program.Page.Fill = EColor.Orange;
+            // A name of another extension is saved under the project extension in its place.
+            ProjectAdapter.Instance.Save(Path.Combine(Dir, "board.txt"));
             string path = Path.Combine(Dir, "board.cnp");
-            ProjectAdapter.Instance.Save(path);
+            Assert.Equal(path, ProjectAdapter.Instance.Path);
             TwoPages();
             ProjectAdapter.Instance.OpenFile(path);
             Assert.Equal(2, Folder.Count);
@@ -76,6 +79,10 @@ namespace IntelliSpace.Tests
             Assert.IsType<ShapeAdapter>(pages[0][0]);
             Assert.IsType<StrokeAdapter>(pages[1][0]);
             Assert.Equal(100, pages[0][0].Transform.OffsetX);
+            Assert.Equal(EColor.Orange.ToString(), pages[1].Fill.ToString());
+
+            // A save that cannot be written is not taken for one.
+            Assert.ThrowsAny<System.Exception>(() => ProjectAdapter.Instance.Save(Path.Combine(Dir, "missing", "board.cnp")));
         }
 
         [Fact]
@@ -125,6 +132,8 @@ namespace IntelliSpace.Tests
             ProjectAdapter.Instance.OpenFile(image);
             var img = Program.Page.Children.OfType<ImageAdapter>().Last();
             Assert.Equal(new[] { 64.0, 64 }, new[] { img.Width, img.Height });
+            // The file opened stays, though its folder's name holds "tmp".
+            Assert.True(File.Exists(image));
             ProjectAdapter.Instance.OpenFile(Path.Combine(Dir, "clip.mp4"));
             Assert.Equal(Path.Combine(Dir, "clip.mp4"), Program.Page.Children.OfType<IVideoElement>().Last().VideoFile);
             int count = Program.Page.Count;

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using ComponentLayer;
 using ComponentLayer.Elements.Interface;
@@ -91,6 +92,27 @@ namespace IntelliSpace.Tests
             Assert.Equal("260/180", points.Last().ToString());
             Assert.Equal(4.0, s.StrokeThickness);
             Assert.Equal("255,10,10,10", s.Stroke.ToString());
+        }
+
+        [Fact]
+        public void AMessageDialogWaitsUntilItIsClosed()
+        {
+            Program.Join();
+            var open = System.Threading.Tasks.Task.Run(() => new MessageDialogHelper().Open("Saved"));
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!open.Wait(100) && watch.ElapsedMilliseconds < 3000)
+            {
+                Program.Raise("DialogClosedCB", (int)DialogType.MessageDialog, (int)AcceptedType.Cancelled, 0, 0);
+            }
+            Assert.True(open.IsCompleted);
+        }
+
+        [Fact]
+        public void ColoursConvertBetweenGdkCairoAndEngineRanges()
+        {
+            var cairo = TELVAREN.Converter.ConverttoCairo(65535, 65535, 32896, 0);
+            Assert.Equal(new[] { 1.0, 1.0, 0.502, 0.0 }, new[] { cairo.A, cairo.R, Math.Round(cairo.G, 3), cairo.B });
+            Assert.Equal("255,255,128,0", TELVAREN.Converter.ConverttoEcolor(new Cairo.Color(1.0, 0.502, 0, 1.0)).ToString());
         }
     }
 }

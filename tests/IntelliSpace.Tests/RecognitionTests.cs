@@ -98,13 +98,18 @@ namespace IntelliSpace.Tests
             Assert.Empty(Program.Page.Children.OfType<IStrokeElement>());
         }
 
-        static Shape Recognise(params double[] xy)
+        static Shape Recognise(params double[] xy) { return RecogniseAll(xy).RecognizedAs; }
+
+        static RecognizeShape RecogniseAll(params double[][] strokes)
         {
-            var s = new StrokeElement();
-            for (int i = 0; i < xy.Length; i += 2) s.Add(new EVector(xy[i], xy[i + 1]));
             var g = new ElementGroup();
-            g.Add(s);
-            return new RecognizeShape(g).RecognizedAs;
+            foreach (var xy in strokes)
+            {
+                var s = new StrokeElement();
+                for (int i = 0; i < xy.Length; i += 2) s.Add(new EVector(xy[i], xy[i + 1]));
+                g.Add(s);
+            }
+            return new RecognizeShape(g);
         }
 
         [Fact]
@@ -122,6 +127,13 @@ namespace IntelliSpace.Tests
             for (int i = 0; i <= 20; i++) zigzag.AddRange(new double[] { i * 5, i % 2 == 0 ? 0 : 60 });
             zigzag.AddRange(new double[] { 100, 60 });
             Assert.Equal(Shape.None, Recognise(zigzag.ToArray()));
+            // In a group the last stroke tells, whatever an earlier one was.
+            Assert.Equal(Shape.None, RecogniseAll(Outline(50, 0, 100, 80, 0, 80), zigzag.ToArray()).RecognizedAs);
+            var upright = RecogniseAll(Outline(0, 0, 100, 0, 50, 80), Outline(50, 0, 100, 80, 0, 80));
+            Assert.Equal(Shape.Triangle, upright.RecognizedAs);
+            Assert.False(upright.IsFlipped);
+            // A point inside a triangle of fractional corners is inside, rounding aside.
+            Assert.True(PointLocationFinder.CheckPointInsideTriangle(new EVector(10.1, 15.2), new EVector(0.3, 0.7), new EVector(33.3, 21.1)));
         }
     }
 }

@@ -53,6 +53,11 @@ namespace IntelliSpace.Tests
             Assert.Equal("500/300 700/300", string.Join(" ", points));
             Program.Tap(912, 387);
             Assert.Empty(Shown<IImageElement>());
+            // Opened again, it closes only on a press on its close handle.
+            LayerFacade.Instance.Enable(ActionType.Ruler);
+            Program.Drag(100, 700, 912, 387);
+            Assert.NotEmpty(Shown<IImageElement>());
+            Program.Tap(912, 387);
         }
 
         class UnitAnswer : IRulerUnitDialog
@@ -100,12 +105,22 @@ namespace IntelliSpace.Tests
         public void TheProtractorShowsTheAngleBetweenItsArms()
         {
             LayerFacade.Instance.Enable(ActionType.Protractor);
+            var types = new List<ActionType>();
+            ActionUpdateEventHandler update = (s, e) => types.Add(e.Type);
+            LayerFacade.Instance.Update += update;
             // The indicator's handle is at (600,380), above the centre (600,500).
             Program.Drag(Arc(600, 500, 600, 380, 30));
+            LayerFacade.Instance.Update -= update;
+            Assert.Contains(ActionType.Protractor, types);
+            Assert.DoesNotContain(ActionType.Ruler, types);
             Assert.Contains("120", ShownTexts());
             Assert.Contains("60", ShownTexts());
             Program.Tap(734, 529);
             Assert.Empty(Shown<IImageElement>());
+            LayerFacade.Instance.Enable(ActionType.Protractor);
+            Program.Drag(100, 700, 734, 529);
+            Assert.NotEmpty(Shown<IImageElement>());
+            Program.Tap(734, 529);
         }
 
         [Fact]

@@ -94,6 +94,22 @@ namespace IntelliSpace.Tests
         }
 
         [Fact]
+        public void AQuadTakesEachPointAsOneCorner()
+        {
+            var diamond = new Quad(new List<EVector> { new EVector(0, 10), new EVector(10, 0), new EVector(20, 10), new EVector(10, 20) });
+            var corners = new[] { diamond.TopLeft, diamond.TopRight, diamond.BottomRight, diamond.BottomLeft };
+            Assert.Equal(4, corners.Select(c => c.ToString()).Distinct().Count());
+        }
+
+        [Fact]
+        public void TheAverageOfOneEntryIsThatEntry()
+        {
+            var one = new List<double[]> { new[] { 3.0, 4.0 } };
+            Assert.Equal(new[] { 3.0, 4.0 }, Utils.Smoothing.Interpolation.AvgSmooth(one));
+            Assert.Equal(new[] { 3.0, 4.0 }, Utils.Smoothing.Interpolation.AverageSmooth(one, 5));
+        }
+
+        [Fact]
         public void TheFirstMACIsAnAddressOfThisMachine()
         {
             var addresses = System.IO.Directory.GetDirectories("/sys/class/net")
