@@ -615,9 +615,9 @@ namespace LogicLayer
 		
 		private void DisplayAngle(double angle)
 		{
-			// Wraps only once, so the label is correct for FullAngle in the range -360 to 720. For
-			// example, 370 shows 10 and -30 shows 330.
-			if(angle>=360) angle-=360;
+			// Wraps into 0 to 360 however many turns FullAngle holds. For example, 730 shows 10 and
+			// -30 shows 330.
+			angle %= 360;
 		 	if(angle<0) angle+=360;
 		 	
 			if(angle > 0)
