@@ -26,6 +26,11 @@ namespace LogicLayer
 		public bool IsEnabled { get; set; }
 
 		/// <summary>
+		/// Whether the last down went on to the decorated layer, which then gets its moves and up.
+		/// </summary>
+		private bool DownPassedOn;
+
+		/// <summary>
 		/// Default Ctor
 		/// </summary>
 		/// <param name="selection"></param>
@@ -47,7 +52,8 @@ namespace LogicLayer
 		{
 			// Stamping only happens when enabled and the stamp file exists; otherwise the pointer
 			// falls through to the decorated selection layer.
-			if (IsEnabled && Settings.Instance.StampPath != null && System.IO.File.Exists(Settings.Instance.StampPath))
+			DownPassedOn = !(IsEnabled && Settings.Instance.StampPath != null && System.IO.File.Exists(Settings.Instance.StampPath));
+			if (!DownPassedOn)
 			{
 				var stamp = InnerFactory.NewImage(Settings.Instance.StampPath);
 
@@ -68,7 +74,7 @@ namespace LogicLayer
 		{
 			// While stamping, moves are swallowed so the inner layer never drags a selection that
 			// was not started; without a stamp file the inner layer had the down and gets them.
-			if (!(IsEnabled && Settings.Instance.StampPath != null && System.IO.File.Exists(Settings.Instance.StampPath)))
+			if (!IsEnabled || DownPassedOn)
 				base.PointerMove(id, p, source);
 		}
 
@@ -76,7 +82,7 @@ namespace LogicLayer
 		{
 			// Matches PointerMove: the inner layer only sees the up event when it also received
 			// the down.
-			if (!(IsEnabled && Settings.Instance.StampPath != null && System.IO.File.Exists(Settings.Instance.StampPath)))
+			if (!IsEnabled || DownPassedOn)
 				base.PointerUp(id, p, source);
 		}
 	}
