@@ -73,13 +73,7 @@ namespace LogicLayer
             EVector p2 = new EVector(pos.X + size.X / 2, pos.Y);
             EVector p3 = new EVector(pos.X + size.X, pos.Y + size.Y);
 
-            double tArea = CalculateTriangleArea(p1, p2, p3);
-            double tP23 = CalculateTriangleArea(p, p2, p3);
-            double t13P = CalculateTriangleArea(p1, p, p3);
-            double t12P = CalculateTriangleArea(p1, p2, p);
-
-            if(tP23 + t13P + t12P - tArea < 1e-6) return true;
-            return false;
+            return CheckPointInsideTriangle(p, p1, p2, p3);
         }
 
         private static bool CheckPointInsideHollowTriangle(EVector p, EVector outerP1, EVector outerP2, EVector outerP3, EVector innerP1, EVector innerP2, EVector innerP3)

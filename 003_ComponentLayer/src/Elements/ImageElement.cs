@@ -184,7 +184,8 @@ namespace ComponentLayer.Elements
             if (stream != null)
             {
                 byte[] result = null;
-                if (stream is FileStream || length < 0)
+                FileStream file = stream as FileStream;
+                if (file != null || length < 0)
                 {
                     
                     if (isEncoded)
@@ -206,11 +207,11 @@ namespace ComponentLayer.Elements
                         stream.Close();
                     }
                     // A stream with no file keeps the path given.
-                    string path = stream is FileStream ? (stream as FileStream).Name : _Path;
+                    string path = file != null ? file.Name : _Path;
                     _Path = path;
                     // A file whose name contains "tmp", as the downloader names its files, is
                     // deleted after loading; a failed delete is only logged to the console.
-                    if (stream is FileStream && System.IO.Path.GetFileName(path).Contains("tmp"))
+                    if (file != null && System.IO.Path.GetFileName(path).Contains("tmp"))
                     {
                         try
                         {

@@ -148,18 +148,14 @@ namespace LogicLayer.ActionLayer
             if (SelectedElement == null && Lasso.Points.Count > 1)
             {
                 LassoSelection.Clear();
-                // detect selection
+                // detect selection; pages are kept out so a lasso never gathers the page that holds
+                // the elements.
                 List<ICanvasElement> hits = HitTester.IntersectsWith(Lasso.Points).FindAll(hit => !(hit is IElementPage));
-                // Pages are kept out of the group so a lasso never gathers the page that holds the
-                // elements.
                 if (hits.Count > 1)
                 {
                     foreach (ICanvasElement hit in hits)
                     {
-                        if (!(hit is IElementPage))
-                        {
-                            LassoSelection.Add(hit, true);
-                        }
+                        LassoSelection.Add(hit, true);
                     }
                     SelectedElement = LassoSelection;
                 }
