@@ -19,9 +19,9 @@ namespace TELVAREN.Tools
             if (e != null)
             {
                 long ticks = DateTime.Now.Ticks;
-                string p = "safjexx";
-                string k = "ENCRYPTION_KEY_PLACEHOLDER";
-                string uq = InformationHelper.GetFirstMAC();
+                string separator = "safjexx";
+                string key = "ENCRYPTION_KEY_PLACEHOLDER";
+                string machineId = InformationHelper.GetFirstMAC();
                 string userMessage = "";
                 ExceptionSenderForm errorForm = null;
                 if (showDialog)
@@ -34,8 +34,8 @@ namespace TELVAREN.Tools
                 }
                 if ((errorForm != null) && (errorForm.Result == DialogResult.OK))
                 {
-                    string message = WebHelper.getHTML(Url, "t=0&v=" + CEncryption.Encode(uq + p + StringUtils.CleanString(e.Message) + p + ticks + p + e.Source + p + version + p + userMessage, k), proxy);
-                    message = message + WebHelper.getHTML(Url, "t=1&v=" + CEncryption.Encode(uq + p + StringUtils.CleanString(e.StackTrace) + p + ticks, k), proxy);
+                    string message = WebHelper.getHTML(Url, "t=0&v=" + CEncryption.Encode(machineId + separator + StringUtils.CleanString(e.Message) + separator + ticks + separator + e.Source + separator + version + separator + userMessage, key), proxy);
+                    message = message + WebHelper.getHTML(Url, "t=1&v=" + CEncryption.Encode(machineId + separator + StringUtils.CleanString(e.StackTrace) + separator + ticks, key), proxy);
                     return message;
                 }
             }

@@ -91,17 +91,17 @@ namespace TELVAREN.Tools
 
         public static string GetMachineName()
         {
-            return Environment.MachineName.ToString();
+            return Environment.MachineName;
         }
 
         public static string GetUserName()
         {
-            return Environment.UserName.ToString();
+            return Environment.UserName;
         }
 
         public static string GetSystemDir()
         {
-            return Environment.SystemDirectory.ToString();
+            return Environment.SystemDirectory;
         }
 
         public static string GetOSVersion()
@@ -111,7 +111,7 @@ namespace TELVAREN.Tools
 
         public static string GetUserDomain()
         {
-            return Environment.UserDomainName.ToString();
+            return Environment.UserDomainName;
         }
 
         public static string GetAppVersion()
@@ -121,14 +121,14 @@ namespace TELVAREN.Tools
 
         public static string GetAppName()
         {
-            return Assembly.GetExecutingAssembly().GetName().Name.ToString();
+            return Assembly.GetExecutingAssembly().GetName().Name;
         }
 
         public static Architecture GetArchitecture() // get system architecture
         {
             Architecture opsys = Architecture.x32;
-            string test = System.Environment.GetEnvironmentVariable("PROCESSOR_IDENTIFIER");
-            if (!test.Contains("x86"))
+            string processorIdentifier = System.Environment.GetEnvironmentVariable("PROCESSOR_IDENTIFIER");
+            if (!processorIdentifier.Contains("x86"))
                 opsys = Architecture.x64;
 
             return opsys;

@@ -24,10 +24,5 @@ namespace TELVAREN.Tools.Maths
             }
             return inside;
         }
-
-        public static bool PointInPolygon(EVector point, EVector[] polygon)
-        {
-            return PointInPolygon(point, (IList<EVector>)polygon);
-        }
     }
 }

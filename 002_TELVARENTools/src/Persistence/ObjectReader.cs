@@ -11,11 +11,9 @@ namespace TELVAREN.Tools.Persistence
             Stream fileStream = null;
             try
             {
-                object obj = new object();
                 fileStream = File.Open(filename, FileMode.Open, FileAccess.Read);
                 BinaryFormatter formatter = new BinaryFormatter();
-                obj = formatter.Deserialize(fileStream);
-                return obj;
+                return formatter.Deserialize(fileStream);
             }
             catch (Exception e)
             {

@@ -159,14 +159,13 @@ namespace Utils.Smoothing
 
             double Bn = n;
             double Bx = sumx;
-            double Builder_x = sumx;
-            double Builder_y = sumxx;
-            denominator = Bn * Builder_y - Bx * Builder_x;
+            double By = sumxx;
+            denominator = Bn * By - Bx * Bx;
 
             //Bo=(By/denom)*[(Bn*Axx)-(Bx*Axy)]+(Bx/denom)*[(Bx*Ay)-(Bn*Axy)]
             //B1=(Bn/denom)*[(Bx*Ay)-(Bn*Axy)]+(By/denom)*[(Bx*Axy)-(By*Ay)]
-            ret[0] = ((Builder_y / denominator) * sumy) - ((Bx / denominator) * sumxy);
-            ret[1] = ((Bn / denominator) * sumxy) - ((Builder_x / denominator) * sumy);
+            ret[0] = ((By / denominator) * sumy) - ((Bx / denominator) * sumxy);
+            ret[1] = ((Bn / denominator) * sumxy) - ((Bx / denominator) * sumy);
 
             //y'=Bo+B1(x')
             var final_x = sample.Last()[0];
