@@ -234,7 +234,7 @@ namespace ComponentLayer.Elements
                             contents.Add(breader.ReadByte());
                             // Progress runs 0 to 99 per byte and is followed by a final 100; for
                             // length 200, byte 100 reports 50.
-                            OnDownloadProgress((int)(((double)i / (double)length) * 100));
+                            OnDownloadProgress((int)(((double)i / length) * 100));
                         }
                         OnDownloadProgress(100);
                         result = contents.ToArray();

@@ -36,7 +36,7 @@ namespace ComponentLayer.Elements
 		/// Six corners: two on top, one at each side and two below, so the shape tool draws it
 		/// as the hexagon.
 		/// </summary>
-		Star = 6,
+		Star = Hexagon,
 	}
 	
 #endregion

@@ -94,7 +94,7 @@ namespace ComponentLayer.Elements
         {
             get
             {
-                return (double)StrokeThickness * 3.0f;
+                return StrokeThickness * 3.0f;
             }
         }
 
