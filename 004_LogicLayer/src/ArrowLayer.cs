@@ -145,10 +145,10 @@ namespace LogicLayer
 		/// </summary>
 		private IStrokeElement CreateLine()
 		{
-			IStrokeElement h = Factory.NewStroke();
-			h.Add(Start.Clone);
-			h.Add(Start.Clone);
-			return h;
+			IStrokeElement line = Factory.NewStroke();
+			line.Add(Start.Clone);
+			line.Add(Start.Clone);
+			return line;
 		}
 
 		private void UpdateArrow(EVector p)
@@ -249,9 +249,9 @@ namespace LogicLayer
 			if (Arrow.Children.Count > 0)
 			{
 				// Each stroke in the group, heads included, is corrected once the drag ends.
-				foreach (ICanvasElement stroke1 in Arrow.Children)
+				foreach (ICanvasElement stroke in Arrow.Children)
 				{
-					StrokeLayer.CorrectStroke(((IStrokeElement)stroke1));
+					StrokeLayer.CorrectStroke((IStrokeElement)stroke);
 				}
 			}
 		}

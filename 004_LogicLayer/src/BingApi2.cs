@@ -30,26 +30,26 @@ namespace LogicLayer
             {
                 try
                 {
-                    string AccountKey = "YOUR_ACCOUNT_KEY";
+                    string accountKey = "YOUR_ACCOUNT_KEY";
                     // Escaping keeps spaces and apostrophes in the keyword inside the quoted Query
                     // value.
-                    string www = "https://api.datamarket.azure.com/Bing/Search/v1/Image?Query=%27" + Uri.EscapeDataString(keyword) + "%27&Adult=%27Strict%27&ImageFilters=%27Size%3AMedium%27";
-                    Process p1 = new Process();
-                    p1.StartInfo = new ProcessStartInfo()
+                    string url = "https://api.datamarket.azure.com/Bing/Search/v1/Image?Query=%27" + Uri.EscapeDataString(keyword) + "%27&Adult=%27Strict%27&ImageFilters=%27Size%3AMedium%27";
+                    Process curl = new Process();
+                    curl.StartInfo = new ProcessStartInfo()
                     {
                         FileName = "curl",
-                        Arguments = "--user " + AccountKey + ":" + AccountKey + " " + www,
+                        Arguments = "--user " + accountKey + ":" + accountKey + " " + url,
                         UseShellExecute = false,
                         RedirectStandardOutput = true,
                         CreateNoWindow = true,
                     };
-                    p1.Start();
+                    curl.Start();
                     
                     // Blocks until curl closes its output. Only stdout is read, so a failed curl
                     // call returns whatever it printed, possibly empty, rather than null.
-                    string output = p1.StandardOutput.ReadToEnd();
-                    p1.WaitForExit();
-                    p1.Dispose();
+                    string output = curl.StandardOutput.ReadToEnd();
+                    curl.WaitForExit();
+                    curl.Dispose();
                     return output;
                 }
                 catch (Exception ex)

@@ -35,7 +35,7 @@ namespace LogicLayer
                 try 
                 {
                     string url = Data.Settings.Instance.SearchAddress;
-                    string strTest;
+                    string response;
 
                     System.Diagnostics.Process p = new System.Diagnostics.Process();
                     // The keyword is percent-encoded, so quotes in it cannot break the JSON body.
@@ -52,21 +52,20 @@ namespace LogicLayer
                     p.Start();
                     // This blocks until curl closes its output. Only standard output is read.
                     // Empty output makes the parse below throw, which ends in an empty list.
-                    strTest = p.StandardOutput.ReadToEnd(); 
+                    response = p.StandardOutput.ReadToEnd(); 
                     p.WaitForExit();
                     p.Dispose();
-                    Console.WriteLine("eins seach resp:" + strTest);
-                    dynamic resp = JObject.Parse(strTest);
+                    Console.WriteLine("eins seach resp:" + response);
+                    dynamic resp = JObject.Parse(response);
 
                     List<MyCloud.CloudImageInfo> lstCloudImageInfo = new List<MyCloud.CloudImageInfo>();
-                    lstCloudImageInfo.Clear();
 
                     // A missing "result" or "thumbnail" field throws inside the loop. All entries
                     // gathered so far are then dropped.
                     for (int i = 0; i < resp.result.Count; i++)
                     {
                         string title = (string)(resp.result[i].title);
-                        string url_place = (string)resp.result[i].contentUrl;
+                        string contentUrl = (string)resp.result[i].contentUrl;
                         string height = (string)resp.result[i].height;
                         string width = (string)resp.result[i].width;
 
@@ -76,7 +75,7 @@ namespace LogicLayer
 
                         
                         // The preview reuses CloudImageInfo, filling only Width, Height and Url.
-                        lstCloudImageInfo.Add(new MyCloud.CloudImageInfo() { Title=title, Url=url_place, Height=height, Width=width,Thumbnail= new MyCloud.CloudImageInfo(){ Width = thumbnail_width, Height= thumbnail_height, Url = thumbnail_url } });
+                        lstCloudImageInfo.Add(new MyCloud.CloudImageInfo() { Title=title, Url=contentUrl, Height=height, Width=width,Thumbnail= new MyCloud.CloudImageInfo(){ Width = thumbnail_width, Height= thumbnail_height, Url = thumbnail_url } });
                         
                     }
 

@@ -121,13 +121,13 @@ namespace LogicLayer
                         this.AreaLasso.Add(p.Clone);
                         // The closing point is added before the hit test so the lasso includes
                         // where the pointer was released.
-                        List<ICanvasElement> x = this.HitTester.IntersectsWith(AreaLasso.Points);
+                        List<ICanvasElement> hits = this.HitTester.IntersectsWith(AreaLasso.Points);
 
                         this.AreaLasso.IsVisible = false;
 
-                        if (x.Count > 0)
+                        if (hits.Count > 0)
                         {
-                            foreach (ICanvasElement e in x)
+                            foreach (ICanvasElement e in hits)
                                 e.MarkedDeleted = true;
                         }
 
@@ -152,26 +152,26 @@ namespace LogicLayer
         {
             if (IsEnabled)
             {
-                ICanvasElement x;
+                ICanvasElement hit;
 
-                x = this.Owner.HitTest(p);
-                if (x != null)
+                hit = this.Owner.HitTest(p);
+                if (hit != null)
                 {
                     // A group is searched for a non-group child under the point; if none matches,
-                    // x stays the group, which is not a stroke and so is not deleted.
-                    if (x is ElementGroup)
+                    // hit stays the group, which is not a stroke and so is not deleted.
+                    if (hit is ElementGroup)
                     {
-                        x.Execute(delegate(ICanvasElement args)
+                        hit.Execute(delegate(ICanvasElement args)
                         {
                             if (!(args is ElementGroup) && args.HitTest(p))
-                                x = args;
+                                hit = args;
                         }, false, false);
                     }
 
-                    if (x is IStrokeElement)
+                    if (hit is IStrokeElement)
                     {
-                        x.MarkedDeleted = true;
-                        OnActionUpdate(ActionType.Eraser, ActionState.Finish, x);
+                        hit.MarkedDeleted = true;
+                        OnActionUpdate(ActionType.Eraser, ActionState.Finish, hit);
                     }
                 }
 

@@ -17,16 +17,14 @@ namespace LogicLayer
 
 		public double GetScale(int pointerId, EVector pointerPos)
 		{
-			int p0 = -1;
-			int pairdPointer = FindCorrespondingPointer(pointerId);
+			int pairedPointer = FindCorrespondingPointer(pointerId);
 			//if a correspondingPointer is found, use it to determine the scale
-			p0 = pairdPointer;
 			// Scale needs a second pointer holding the same element and start points recorded for
 			// both.
-			if (pairdPointer >= 0 && StartPoints.ContainsKey(pointerId) && StartPoints.ContainsKey(p0))
+			if (pairedPointer >= 0 && StartPoints.ContainsKey(pointerId) && StartPoints.ContainsKey(pairedPointer))
 			{
 				var p0_0 = StartPoints[pointerId];
-				var p1_0 = StartPoints[p0];
+				var p1_0 = StartPoints[pairedPointer];
 
 				var length_0 = (p0_0 - p1_0).Length;
 				var length_Current = (pointerPos - p1_0).Length;
@@ -41,16 +39,14 @@ namespace LogicLayer
 
 		public double GetAngle(int pointerId, EVector pointerPos, out EVector rotateCenter)
 		{
-			int p0 = -1;
 			rotateCenter = null;
 			//find corresponding Pointer
-			int pairdPointer = FindCorrespondingPointer(pointerId);
-			p0 = pairdPointer;
+			int pairedPointer = FindCorrespondingPointer(pointerId);
 			//if a correspondingPointer is found, use it to determine the angle
-			if (pairdPointer >= 0 && StartPoints.ContainsKey(pointerId) && StartPoints.ContainsKey(p0))
+			if (pairedPointer >= 0 && StartPoints.ContainsKey(pointerId) && StartPoints.ContainsKey(pairedPointer))
 			{
 				var p0_0 = StartPoints[pointerId];
-				var p1_0 = StartPoints[p0];
+				var p1_0 = StartPoints[pairedPointer];
 
 				//reference to the rotate center
 				rotateCenter = p1_0;

@@ -102,7 +102,7 @@ namespace LogicLayer
 
 		public override void PointerUp(int id, EVector p, object source)
 		{
-			if ((this.IsEnabled == true) && (CurrentStrokes.ContainsKey(id) == true))
+			if (this.IsEnabled && CurrentStrokes.ContainsKey(id))
 			{
 				lock (StrokeBuffer)
 				{

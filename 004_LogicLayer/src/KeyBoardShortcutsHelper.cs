@@ -11,17 +11,17 @@ namespace LogicLayer
         /// Static, so the armed Control state is shared by every caller and stays set across
         /// presses until cleared.
         /// </summary>
-        static bool IsAddStrokes = false;
+        static bool IsControlDown = false;
         public static KBShortCuts ActionForKeyPress(string key)
         {
             Console.WriteLine(key);
             if (key == "Control_L" || key=="Control_R")
             {
-                IsAddStrokes = true;
+                IsControlDown = true;
             }
             else
             {
-                if (IsAddStrokes)
+                if (IsControlDown)
                 {
                     // Both letter cases map to the same action, so Shift does not change the
                     // result.
@@ -64,7 +64,7 @@ namespace LogicLayer
 
         public static void DisableShortcut()
         {
-            IsAddStrokes = false;
+            IsControlDown = false;
         }
     }
 

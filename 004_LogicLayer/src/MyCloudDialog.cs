@@ -53,7 +53,6 @@ namespace LogicLayer
             }
             set
             {
-                this._Selection = value;
                 _Selection = value;
                 // Each set adds another handler to the new layer, so assigning the same layer
                 // twice toggles an item twice per select and leaves it unchanged.

@@ -79,22 +79,22 @@ namespace LogicLayer
                 
                 bgWorker.DoWork += ( sender, e ) =>
                 {
-                    IImageElement trgt = e.Argument as IImageElement;
-                    DoDownload(info, ref trgt);
-                    e.Result = trgt;
+                    IImageElement target = e.Argument as IImageElement;
+                    DoDownload(info, ref target);
+                    e.Result = target;
                 };
                 
                 bgWorker.RunWorkerCompleted += ( sender, e ) =>
                 {
                     // When the download failed, the result is a new error image rather than the
                     // placeholder; it takes the placeholder's place as the full image.
-                    IImageElement trgt = e.Result as IImageElement;
-                    _FullImage = trgt;
+                    IImageElement target = e.Result as IImageElement;
+                    _FullImage = target;
                     // Set on the completed thread, after the download has finished.
-                    trgt.Path = info.DownloadPath;
+                    target.Path = info.DownloadPath;
                     if ( FullDownloadFinished != null )
                     {
-                        FullDownloadFinished.Invoke(trgt, null);
+                        FullDownloadFinished.Invoke(target, null);
                     }
                 };
                 bgWorker.RunWorkerAsync(img);

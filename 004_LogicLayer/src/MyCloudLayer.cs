@@ -18,9 +18,9 @@ namespace LogicLayer
         private EVector StartPoint;
         private EVector InitialPoint;
         private bool IsMoving;
-        private DateTime LastTab;
+        private DateTime LastTap;
         private ICanvasElement BufferSelection;
-        private bool IsTab;
+        private bool IsTap;
         private IProject InnerProject;
         private IMyCloudDialog CloudDialog;
 
@@ -37,8 +37,8 @@ namespace LogicLayer
             this.CloudDialog.PickFinished += new ImagePickFinishedEventHandler(delegate(object sender, ImagePickFinishedEventArgs args)
             {
                 this.OnActionUpdate(ActionType.MyCloud, ActionState.Once);
-                foreach (ICanvasElement x in args.Results)
-                    InnerProject.Add(x);
+                foreach (ICanvasElement result in args.Results)
+                    InnerProject.Add(result);
             });
             this.CloudDialog.SearchFinished += new MyCloudSearchFinishedEventHandler(delegate(object e, MyCloudSearchFinishedEventArgs h)
             {
@@ -107,13 +107,13 @@ namespace LogicLayer
                 {
                     if (this.Icon.HitTest(p))
                     {
-                        ICanvasElement temp = this.InnerProject.HitTest(p);
-                        if (temp != null && temp is ITextElement)
+                        ICanvasElement hit = this.InnerProject.HitTest(p);
+                        if (hit != null && hit is ITextElement)
                         {
-                            CloudDialog.PerformSearch((temp as ITextElement).Text);
+                            CloudDialog.PerformSearch((hit as ITextElement).Text);
                             // The text element is removed once its text has been handed to the
                             // search, and the drag that brought it ends with nothing selected.
-                            InnerProject.Delete(temp);
+                            InnerProject.Delete(hit);
                             base.PointerUp(id, p, source);
                             this.OnActionUpdate(ActionType.MyCloud, ActionState.Once, this.SelectedElement);
                             Deselect();
@@ -127,20 +127,20 @@ namespace LogicLayer
             // apart open the dialog, and a slower second tap just resets the tap state.
             if (InitialPoint != null && InitialPoint.Sub(p).Length < 5)
             {
-                if (IsTab)
+                if (IsTap)
                 {
-                    if ((DateTime.Now - LastTab).TotalMilliseconds < 600)
+                    if ((DateTime.Now - LastTap).TotalMilliseconds < 600)
                     {
                         this.CloudDialog.Open();
                         this.OnActionUpdate(ActionType.MyCloud, ActionState.Once, this.SelectedElement);
                     }
 
-                    IsTab = false;
+                    IsTap = false;
                 }
                 else
                 {
-                    LastTab = DateTime.Now;
-                    IsTab = true;
+                    LastTap = DateTime.Now;
+                    IsTap = true;
                 }
             }
             else

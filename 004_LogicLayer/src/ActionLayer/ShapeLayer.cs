@@ -33,11 +33,11 @@ namespace LogicLayer.ActionLayer
         /// </summary>
         public IFactory InnerFactory { get; set; }
 
-        public ShapeLayer(ISelectionLayer selection, IFactory p)
+        public ShapeLayer(ISelectionLayer selection, IFactory factory)
             : base(selection)
         {
             IsEnabled = false;
-            InnerFactory = p;
+            InnerFactory = factory;
             Type = ShapeType.Square;
             TrackChildren = true;
         }

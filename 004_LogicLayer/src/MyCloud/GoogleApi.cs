@@ -56,7 +56,7 @@ namespace LogicLayer.MyCloud
             StreamReader reader = new StreamReader(request.GetResponse().GetResponseStream());
             String str = reader.ReadToEnd();
             reader.Close();
-            return str.ToString();
+            return str;
 
         }
 

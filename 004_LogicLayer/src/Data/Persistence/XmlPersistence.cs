@@ -67,8 +67,7 @@ namespace LogicLayer.Data.Persistence
 
             using (StreamReader sReader = new StreamReader(memStream))
             {
-                object obj = ser.Deserialize(sReader);
-                return obj;
+                return ser.Deserialize(sReader);
             }
         }
 
