@@ -366,7 +366,7 @@ namespace LogicLayer
 		private void AddLabels()
 		{
 			AngleLabel = InnerFactory.NewText();
-			AngleLabel.Text = Convert.ToString("0");
+			AngleLabel.Text = "0";
 			AngleLabel.FontFamily = "Arial";
 			AngleLabel.StrokeThickness = 5;
 			AngleLabel.PointSize = 8;
@@ -376,7 +376,7 @@ namespace LogicLayer
 			Full.Add(AngleLabel);
 			
 			RadiusLabel = InnerFactory.NewText();
-			RadiusLabel.Text = Convert.ToString("4.2 cm");
+			RadiusLabel.Text = "4.2 cm";
 			RadiusLabel.StrokeThickness = 5;
 			RadiusLabel.PointSize = 7;
 			RadiusLabel.Stroke = new EColor(255,255,255,255);

@@ -124,7 +124,7 @@ namespace LogicLayer
             //for left indication
             LeftAngleLabel = InnerFactory.NewText();
             // Both readings start at 90 because the indicator starts upright.
-            LeftAngleLabel.Text = Convert.ToString("90");
+            LeftAngleLabel.Text = "90";
             LeftAngleLabel.Stroke = new EColor(255, 0, 0, 0);
             LeftAngleLabel.StrokeThickness = 1;
             LeftAngleLabel.PointSize = 10;
@@ -134,7 +134,7 @@ namespace LogicLayer
 
             //for right indication
             RightAngleLabel = InnerFactory.NewText();
-            RightAngleLabel.Text = Convert.ToString("90");
+            RightAngleLabel.Text = "90";
             RightAngleLabel.Stroke = new EColor(255, 0, 0, 0);
             RightAngleLabel.StrokeThickness = 1;
             RightAngleLabel.PointSize = 10;
@@ -237,9 +237,9 @@ namespace LogicLayer
                 }
                 // Outer ring reads angle-180 (0 at the left end) and inner ring reads 360-angle (0
                 // at the right end), e.g. i=210 gives 30 and 150.
-                AddAngleText((double)i, point2, true);
+                AddAngleText(i, point2, true);
 
-                AddAngleText((double)i, point1, false);
+                AddAngleText(i, point1, false);
             }
             for (int i = 180; i <= 360; i++)
             {
@@ -356,23 +356,23 @@ namespace LogicLayer
         ITextElement LeftAngleLabel, RightAngleLabel;
         private void AddBGForAngleIndicator(bool isLeft)
         {
-            IPolygonElement temp = InnerFactory.NewPolygon();
-            temp.AddPoint(new EVector());
-            temp.AddPoint(new EVector(65, 0));
-            temp.AddPoint(new EVector(65, 40));
-            temp.AddPoint(new EVector(0, 40));
-            temp.StrokeThickness = 1;
-            temp.Stroke = EColor.Black;
-            temp.Fill = new EColor(200, 255, 255, 255);
+            IPolygonElement background = InnerFactory.NewPolygon();
+            background.AddPoint(new EVector());
+            background.AddPoint(new EVector(65, 0));
+            background.AddPoint(new EVector(65, 40));
+            background.AddPoint(new EVector(0, 40));
+            background.StrokeThickness = 1;
+            background.Stroke = EColor.Black;
+            background.Fill = new EColor(200, 255, 255, 255);
             if (!isLeft)
             {
-                temp.Transform = new ETransform().DoTranslate(250, 200).DoScale(0.5, 0.5, new EVector(250, 200));
+                background.Transform = new ETransform().DoTranslate(250, 200).DoScale(0.5, 0.5, new EVector(250, 200));
             }
             else
             {
-                temp.Transform = new ETransform().DoTranslate(120, 200).DoScale(0.5, 0.5, new EVector(120, 200));
+                background.Transform = new ETransform().DoTranslate(120, 200).DoScale(0.5, 0.5, new EVector(120, 200));
             }
-            Full.Add(temp);
+            Full.Add(background);
         }
         public override void PointerDown(int id, EVector p, object source)
         {

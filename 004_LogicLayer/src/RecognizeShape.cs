@@ -35,7 +35,7 @@ namespace LogicLayer
         /// The Prob fields are error scores: lower means a better match. Each starts at 100.
         /// </summary>
         public double LineProb = 100;
-        public double EclipseProb = 100;
+        public double EllipseProb = 100;
         public double RectangleProb = 100;
         public double TriangleProb = 100;
 
@@ -183,8 +183,8 @@ namespace LogicLayer
         }
 
         /// <summary>
-        /// Counts points in zones measured in fractions of the box. counter counts points in the
-        /// top-third corners, counter2 in the bottom-third corners.
+        /// Counts points in zones measured in fractions of the box: in the corners of the top third
+        /// and of the bottom third, among others.
         /// </summary>
         private void CheckForShape()
         {
@@ -192,8 +192,8 @@ namespace LogicLayer
             int outerEdge = 0;
             int xMid = 0;
             int edgeMid = 0;
-            int counter2 = 0;
-            int counter = 0;
+            int bottomCornerCounter = 0;
+            int topCornerCounter = 0;
             int counterForTopRight = 0;
             int counterForTopLeft = 0;
             int counterForBottomRight = 0;
@@ -238,28 +238,28 @@ namespace LogicLayer
                 {
                     if (p.X < Size.X / 4 || p.X > 3*Size.X / 4)
                     {
-                        counter++;
+                        topCornerCounter++;
                     }
                 }
                 if (p.Y > 2*Size.Y / 3)
                 {
                     if (p.X < Size.X / 4 || p.X > 3 * Size.X / 4)
                     {
-                        counter2++;
+                        bottomCornerCounter++;
                     }
                 }
             }
-            TriangleProb = counter < counter2 ? counter : counter2;
+            TriangleProb = topCornerCounter < bottomCornerCounter ? topCornerCounter : bottomCornerCounter;
             RectangleProb = Math.Abs(outerEdge - NormalizeList.Count);
-            EclipseProb = Math.Abs(xMid - NormalizeList.Count) + edgeMid;
+            EllipseProb = Math.Abs(xMid - NormalizeList.Count) + edgeMid;
 
             // No points in the top corners suggests an apex at the top. No points in the bottom
             // corners suggests the triangle is flipped.
-            if (counter == 0)
+            if (topCornerCounter == 0)
             {
                 CheckForTriangle(false);
             }
-            else if (counter2 == 0)
+            else if (bottomCornerCounter == 0)
             {
                 CheckForTriangle(true);
             }
@@ -278,16 +278,16 @@ namespace LogicLayer
             // against a quarter of the longer side.
             if (RecognizedAs == Shape.None)
             {
-                Console.WriteLine("lineProb: " + LineProb + " triangleProb: " + TriangleProb + " rectangleProb: " + RectangleProb + " eclipseProb: " + EclipseProb);
+                Console.WriteLine("lineProb: " + LineProb + " triangleProb: " + TriangleProb + " rectangleProb: " + RectangleProb + " ellipseProb: " + EllipseProb);
                 if (LineProb < (Size.X < Size.Y ? Size.Y : Size.X) / 4)
                 {
                     RecognizedAs = Shape.Line;
                 }
-                else if (TriangleProb < RectangleProb && TriangleProb < EclipseProb)
+                else if (TriangleProb < RectangleProb && TriangleProb < EllipseProb)
                 {
                     RecognizedAs = Shape.Triangle;
                 }
-                else if (RectangleProb < EclipseProb)
+                else if (RectangleProb < EllipseProb)
                 {
                     RecognizedAs = Shape.Rectangle;
                 }

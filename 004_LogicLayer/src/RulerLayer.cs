@@ -523,10 +523,10 @@ namespace LogicLayer
 					// space. The angle between the start and current pointer around it is added to
 					// FullAngle. The scaling code needs FullAngle.
 					var rotateCenter = new EVector(10, 0);
-					var local = BodyRect.Transform.Transform(rotateCenter);
-					var angle = local.Sub(Start).AngleBetween(local.Sub(p));
+					var pivot = BodyRect.Transform.Transform(rotateCenter);
+					var angle = pivot.Sub(Start).AngleBetween(pivot.Sub(p));
 					FullAngle += angle;
-					Full.Transform.DoRotate(angle, local);
+					Full.Transform.DoRotate(angle, pivot);
 					ManagedDisplayAngle(angle);
 				}
 				else if (IsScaling)
