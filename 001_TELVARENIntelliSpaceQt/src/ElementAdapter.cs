@@ -48,7 +48,7 @@ namespace TELVAREN.IntelliSpace.Qt
 			this.IsVisible = this.Inner.IsVisible;
 			this.StrokeThickness = this.Inner.StrokeThickness;
 
-			TransformChangedEventHandler changed = (sender, angle, scalex, scaley, skewx, flip, originPoint) => HasChanged = true;
+			TransformChangedEventHandler changed = (sender, deltaX, deltaY, scaleX, scaleY, angle, controlPoint) => HasChanged = true;
 			Inner.TransformChanged += (s, e) =>
 			{
 				if (TransformChanged != null)

@@ -101,10 +101,6 @@ namespace TELVAREN.IntelliSpace.Qt
       
     base.Invalidate();
       
-      EVector p = new EVector();
-      // The transformed point p is never used after this line.
-      p = Transform.Transform(p);
-
       if (IsVisible)
       {
         QtInterface @interface = QtInterface.Instance;

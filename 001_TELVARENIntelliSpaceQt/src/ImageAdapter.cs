@@ -166,18 +166,18 @@ namespace TELVAREN.IntelliSpace.Qt
 				else {
 					// With a buffer, the image is decoded again and drawn onto it with the current
 					// transform.
-					QtInterface qi = QtInterface.Instance;
-					IntPtr cnt = qi.CreateContext (Buffer);
+					QtInterface qt = QtInterface.Instance;
+					IntPtr context = qt.CreateContext (Buffer);
 					IntPtr pixbuf = IntPtr.Zero;
 					try {
 						int width, height;
 						pixbuf = QtInterface.Instance.LoadImage (Data, ext, MaxWidth, MaxHeight, out width, out height);
-						qi.DrawBuffer (cnt, pixbuf, Transform.Angle, Transform.ScaleX, Transform.ScaleY, Transform.OffsetX, Transform.OffsetY);
+						qt.DrawBuffer (context, pixbuf, Transform.Angle, Transform.ScaleX, Transform.ScaleY, Transform.OffsetX, Transform.OffsetY);
 					} finally {
 						// The context is closed before it is disposed; the decoded image is freed.
-						qi.CloseContext (cnt);
-						qi.DisposeContext (cnt);
-						qi.DisposeBuffer (pixbuf);
+						qt.CloseContext (context);
+						qt.DisposeContext (context);
+						qt.DisposeBuffer (pixbuf);
 					}
 				}
 			}

@@ -73,14 +73,14 @@ namespace TELVAREN.IntelliSpace.Qt
 ////////////////////////////////////////////////////////////////////////////////////////////////
 		private  LayerFacade() : base(new SelectionLayerDecorationBase())
 		{
-			FactoryAdapter f_Adapter = new FactoryAdapter();
+			FactoryAdapter factory = new FactoryAdapter();
 
 			// Each layer wraps the current Selection and then replaces it, so order matters: each
 			// later layer wraps every layer built before it.
 			Selection = new DirectSelectionLayer(Selection, ProjectAdapter.Instance);
-			Selection = new LassoLayer(Selection, ProjectAdapter.Instance, f_Adapter, ProjectAdapter.Instance);
-			Selection = new ManipulationLayer(Selection, f_Adapter, ProjectAdapter.Instance);
-			Selection = new SelectionIndicatorLayer(Selection, f_Adapter, ProjectAdapter.Instance);
+			Selection = new LassoLayer(Selection, ProjectAdapter.Instance, factory, ProjectAdapter.Instance);
+			Selection = new ManipulationLayer(Selection, factory, ProjectAdapter.Instance);
+			Selection = new SelectionIndicatorLayer(Selection, factory, ProjectAdapter.Instance);
 			Selection = new ContextMenuLayer(Selection, CreateMenus());
 			Selection = new TrashbinLayer(Selection, new TrashWidgetAdapter(80, 80, WidgetType.Trash));
 			MyCloudDialogAdapter dialog = new MyCloudDialogAdapter();
@@ -97,7 +97,7 @@ namespace TELVAREN.IntelliSpace.Qt
 			ShapeReco = new ShapeRecognitionLayer(Selection, ProjectAdapter.Instance, ProjectAdapter.Instance);
 			Selection = ShapeReco;
 
-			Eraser = new EraserLayer(Selection, ProjectAdapter.Instance, f_Adapter, ProjectAdapter.Instance);
+			Eraser = new EraserLayer(Selection, ProjectAdapter.Instance, factory, ProjectAdapter.Instance);
 			Selection = Eraser;
 			
 			Stamp = new StampLayer(Selection, ProjectAdapter.Instance, ProjectAdapter.Instance);
@@ -109,22 +109,22 @@ namespace TELVAREN.IntelliSpace.Qt
 			TextEdit = new TextEditLayer(Selection, new TextEditHelper(), ProjectAdapter.Instance);
 			Selection = TextEdit;
 
-			Ruler = new RulerLayer(Selection, f_Adapter, new RulerUnitDialogHelper(), ProjectAdapter.Instance);
+			Ruler = new RulerLayer(Selection, factory, new RulerUnitDialogHelper(), ProjectAdapter.Instance);
 			Selection = Ruler;
 
-			Compass = new CompassLayer(Selection, f_Adapter, ProjectAdapter.Instance);
+			Compass = new CompassLayer(Selection, factory, ProjectAdapter.Instance);
 			Selection = Compass;
 
-			Protractor = new ProtractorLayer(Selection, f_Adapter, ProjectAdapter.Instance);
+			Protractor = new ProtractorLayer(Selection, factory, ProjectAdapter.Instance);
 			Selection = Protractor;
 
-			Curtain = new CurtainLayer(Selection, f_Adapter, ProjectAdapter.Instance);
+			Curtain = new CurtainLayer(Selection, factory, ProjectAdapter.Instance);
 			Selection = Curtain;
 
 			Shape = new ShapeLayer(Selection, ProjectAdapter.Instance);
 			Selection = Shape;
 
-			Arrow = new ArrowLayer(Selection, f_Adapter, ProjectAdapter.Instance);
+			Arrow = new ArrowLayer(Selection, factory, ProjectAdapter.Instance);
 			Selection = Arrow;
 
 			// ProjectLayer is added last and wraps the whole chain.
@@ -160,9 +160,9 @@ namespace TELVAREN.IntelliSpace.Qt
 				// Any other args keep the previous ends and arrow type.
 				if (args is ArrowArgsHelper)
 				{
-					ArrowArgsHelper a = args as ArrowArgsHelper;
-					Arrow.Ends = a.Ends;
-					Arrow.Type = a.Type;
+					ArrowArgsHelper arrowArgs = args as ArrowArgsHelper;
+					Arrow.Ends = arrowArgs.Ends;
+					Arrow.Type = arrowArgs.Type;
 				}
 
 				Arrow.IsEnabled = true;
@@ -217,12 +217,12 @@ namespace TELVAREN.IntelliSpace.Qt
 
 				case ActionType.InkRecognition:
 				Stroke.IsAutoGrouping = false;
-				((StrokeLayer)InkReco).IsEnabled = true;
+				InkReco.IsEnabled = true;
 				break;
 
 				case ActionType.ShapeRecognition:
 				Stroke.IsAutoGrouping = false;
-				((StrokeLayer)ShapeReco).IsEnabled = true;
+				ShapeReco.IsEnabled = true;
 				break;
 
 				// These types only disable the tools and record the type.
@@ -259,8 +259,8 @@ namespace TELVAREN.IntelliSpace.Qt
 			Arrow.IsEnabled = false;
 			Fill.IsEnabled = false;
 			TextEdit.IsEnabled = false;
-			((StrokeLayer)InkReco).IsEnabled = false;
-			((StrokeLayer)ShapeReco).IsEnabled = false;
+			InkReco.IsEnabled = false;
+			ShapeReco.IsEnabled = false;
 			Stamp.IsEnabled = false;
 		}
 
@@ -271,10 +271,10 @@ namespace TELVAREN.IntelliSpace.Qt
 
 		public void ClearAll()
 		{
-			((ICanvasElement)ProjectAdapter.Instance.CurrentPage).Execute(delegate(ICanvasElement args) {
+			ProjectAdapter.Instance.CurrentPage.Execute(delegate(ICanvasElement args) {
 				if (!(args is IElementPage))
 				{
-					((IInvalidateable)args).MarkedDeleted = true;
+					args.MarkedDeleted = true;
                 }
             });
 
@@ -292,7 +292,7 @@ namespace TELVAREN.IntelliSpace.Qt
 					(args as ElementAdapter).HasChanged = true;
 			});
 
-			((ICanvasElement)ProjectAdapter.Instance.CurrentPage).Execute(delegate(ICanvasElement args) {
+			ProjectAdapter.Instance.CurrentPage.Execute(delegate(ICanvasElement args) {
 				if(args is ElementAdapter)
 					(args as ElementAdapter).HasChanged = true;
 			});
@@ -308,7 +308,7 @@ namespace TELVAREN.IntelliSpace.Qt
 
 		private IMenuElement CreateMenus()
 		{
-			MenuAdapter r_Menus = new MenuAdapter(new RootMenu());
+			MenuAdapter rootMenu = new MenuAdapter(new RootMenu());
 
 			DeleteMenu deleteMenu = new DeleteMenu(ProjectAdapter.Instance);
 			// Each menu forwards its update and then deselects, so the acted-on elements do not
@@ -352,18 +352,18 @@ namespace TELVAREN.IntelliSpace.Qt
 			// program is not embedded.
 			RecogniseMenu recognise = new RecogniseMenu(ProjectAdapter.Instance);
 
-			r_Menus.Add(deleteMenu);
-			r_Menus.Add(copyPasteMenu);
-			r_Menus.Add(cutMenu);
-			r_Menus.Add(copyHereMenu);
-			r_Menus.Add(copyToNewPageMenu);
-			r_Menus.Add(groupMenu);
+			rootMenu.Add(deleteMenu);
+			rootMenu.Add(copyPasteMenu);
+			rootMenu.Add(cutMenu);
+			rootMenu.Add(copyHereMenu);
+			rootMenu.Add(copyToNewPageMenu);
+			rootMenu.Add(groupMenu);
 			if (!MainClass.IsEmbedded)
 			{
-				r_Menus.Add(recognise);
+				rootMenu.Add(recognise);
 			}
 
-			return r_Menus;
+			return rootMenu;
 		}
 
 

@@ -25,8 +25,7 @@ namespace TELVAREN.IntelliSpace.Qt
 				PerformSearch(text);
 			};
 			
-			QtInterface.Instance.CloudImagePicked+= (object source, string text) => {
-				string fileUrl = text;
+			QtInterface.Instance.CloudImagePicked+= (object source, string fileUrl) => {
 				long length = 0;
 				Uri url = new Uri (fileUrl);
 				BackgroundWorker bw = new BackgroundWorker ();
@@ -144,9 +143,9 @@ namespace TELVAREN.IntelliSpace.Qt
 				
 				bw.DoWork+= delegate(object sender, System.ComponentModel.DoWorkEventArgs e)
 				{
-					List<CloudImageInfo> tuples = EinsApi.Instance.SearchImages(keyword);
+					List<CloudImageInfo> results = EinsApi.Instance.SearchImages(keyword);
 					
-					if (tuples != null)
+					if (results != null)
 					{
 						List<string> list = new List<string> ();
 						
@@ -156,15 +155,15 @@ namespace TELVAREN.IntelliSpace.Qt
 						for (int i = 0; i < 3; i ++)
 						{
 							list.Add("");
-							for (int j = i; j < tuples.Count; j += 3)
+							for (int j = i; j < results.Count; j += 3)
 							{
 								string divider = ";";
 								if (list[i] == "")
 									divider = "";
 								
 								list[i] += divider + 
-									tuples[j].Thumbnail.Url + ";" + 
-									tuples[j].Url;
+									results[j].Thumbnail.Url + ";" + 
+									results[j].Url;
 							}
 						}
 						

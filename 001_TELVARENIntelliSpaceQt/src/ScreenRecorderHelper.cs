@@ -93,26 +93,26 @@ namespace TELVAREN.IntelliSpace.Qt
             try
             {
                 Process stop = new Process();
-                ProcessStartInfo info2 = new ProcessStartInfo();
-                info2.FileName = "killall";
+                ProcessStartInfo stopInfo = new ProcessStartInfo();
+                stopInfo.FileName = "killall";
                 // SIGINT lets avconv finalise the file, and -w waits until the process has exited.
                 // The start call itself does not block.
-                info2.Arguments = "-INT -w avconv";
-                info2.UseShellExecute = false;
-                info2.RedirectStandardOutput = false;
-                info2.CreateNoWindow = true;
-                stop.StartInfo = info2;
+                stopInfo.Arguments = "-INT -w avconv";
+                stopInfo.UseShellExecute = false;
+                stopInfo.RedirectStandardOutput = false;
+                stopInfo.CreateNoWindow = true;
+                stop.StartInfo = stopInfo;
                 stop.Start();
 
                 Process open = new Process();
-                ProcessStartInfo info3 = new ProcessStartInfo();
+                ProcessStartInfo openInfo = new ProcessStartInfo();
                 // Opens the folder containing the recording.
-                info3.FileName = "gnome-open";
-                info3.Arguments = QuoteArgument(Path.GetDirectoryName(LastVideoFile));
-                info3.UseShellExecute = false;
-                info3.RedirectStandardOutput = false;
-                info3.CreateNoWindow = true;
-                open.StartInfo = info3;
+                openInfo.FileName = "gnome-open";
+                openInfo.Arguments = QuoteArgument(Path.GetDirectoryName(LastVideoFile));
+                openInfo.UseShellExecute = false;
+                openInfo.RedirectStandardOutput = false;
+                openInfo.CreateNoWindow = true;
+                open.StartInfo = openInfo;
                 open.Start();
             }
             catch (Exception e)

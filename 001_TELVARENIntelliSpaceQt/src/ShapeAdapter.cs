@@ -87,8 +87,8 @@ namespace TELVAREN.IntelliSpace.Qt
       // the shape stays where it was on screen.
       if (InnerPoly.IsNormalized==false)
       {
-        EVector pos_transform = LogicLayer.PositionHelper.NormalizePoints(Points);
-        base.Transform.DoTranslate(pos_transform);
+        EVector offset = LogicLayer.PositionHelper.NormalizePoints(Points);
+        base.Transform.DoTranslate(offset);
         InnerPoly.IsNormalized = true;
       }
       

@@ -112,13 +112,13 @@ namespace TELVAREN.IntelliSpace.Qt
         }
         else
         {
-          int end_point = InnerStroke.Points.Count;
+          int pointCount = InnerStroke.Points.Count;
           // One or two trailing points are not covered by a curve. Each of them is joined to the
           // point just before them.
-          int offset = (end_point % 2)+1;
-          for (int i = end_point - offset; i < end_point; i++)
+          int offset = (pointCount % 2)+1;
+          for (int i = pointCount - offset; i < pointCount; i++)
           {
-            @interface.LiveLineTo(InnerStroke.Points[end_point - offset-1], InnerStroke.Points[i], Stroke, StrokeThickness);
+            @interface.LiveLineTo(InnerStroke.Points[pointCount - offset-1], InnerStroke.Points[i], Stroke, StrokeThickness);
           }
         }
       }

@@ -114,10 +114,10 @@ namespace TELVAREN.IntelliSpace.Qt
 			Width = 100d;
 			Height = 100d;
 			base.Invalidate();
-			var i = QtInterface.Instance;
-			var context = i.CreateContext(Buffer);
-			var size = i.GetTextSize(context, Text, FontFamily, PointSize, IsBold, IsItalic, IsUnderline);
-			i.CloseContext(context);
+			var qt = QtInterface.Instance;
+			var context = qt.CreateContext(Buffer);
+			var size = qt.GetTextSize(context, Text, FontFamily, PointSize, IsBold, IsItalic, IsUnderline);
+			qt.CloseContext(context);
 
 			// Width gets 5 units of slack over the measured text; height is used as measured.
 			Width = size.Width + 5;
@@ -126,11 +126,11 @@ namespace TELVAREN.IntelliSpace.Qt
 			// created after it.
 			base.Invalidate();
 
-			context = i.CreateContext(Buffer);
+			context = qt.CreateContext(Buffer);
 			// Drawn at the origin of the element's own buffer; placement on the page comes from
 			// its transform.
-			i.DrawText(context, Text, FontFamily, new EVector(0, 0), Stroke, PointSize, IsBold, IsItalic, IsUnderline);
-			i.CloseContext(context);
+			qt.DrawText(context, Text, FontFamily, new EVector(0, 0), Stroke, PointSize, IsBold, IsItalic, IsUnderline);
+			qt.CloseContext(context);
 		}
 	}
 }
