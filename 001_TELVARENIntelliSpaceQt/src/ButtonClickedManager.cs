@@ -90,7 +90,7 @@ namespace TELVAREN.IntelliSpace.Qt
 						}
 						e.SelectedElement.Transform.DoTranslate(new EVector(20, 20));
 						ProjectAdapter.Instance.Add(e.SelectedElement);
-						QtInterface.QSelectButton(0);
+						QtInterface.QSelectButton((int)ButtonType.Cursor);
 					}
 				}
 			};
@@ -115,7 +115,7 @@ namespace TELVAREN.IntelliSpace.Qt
 				ActivatePen();
 			};
 			QtInterface.Instance.CloudImagePicked += (a, b) => {
-				QtInterface.QSelectButton(0);
+				QtInterface.QSelectButton((int)ButtonType.Cursor);
 			};
 			QtInterface.Instance.DialogClosed += (object source, DialogClosedEventArgs args) => {
 				if (DeletePageWarning) {
@@ -198,7 +198,7 @@ namespace TELVAREN.IntelliSpace.Qt
 						}
 
 						LayerFacade.Instance.Redraw();
-						QtInterface.QSelectButton(0);
+						QtInterface.QSelectButton((int)ButtonType.Cursor);
 						#endif
 						break;
 					case ButtonType.Curtain:
@@ -208,7 +208,7 @@ namespace TELVAREN.IntelliSpace.Qt
 						ToActiveWidget();
 
 						QtInterface.QOpenWebBrowser();
-						QtInterface.QSelectButton(0);
+						QtInterface.QSelectButton((int)ButtonType.Cursor);
 						break;
 					case ButtonType.BrowserClosed:
 						QtInterface.QSetCanvasVisible(true);
@@ -305,7 +305,7 @@ namespace TELVAREN.IntelliSpace.Qt
 					case ButtonType.Open:
 						ProjectAdapter.Instance.OpenFile(FileHelper.PickFile());
 						LayerFacade.Instance.Redraw();
-						QtInterface.QSelectButton(0);
+						QtInterface.QSelectButton((int)ButtonType.Cursor);
 						break;
 					case ButtonType.Record:
 						if (IsRecording) {
@@ -521,7 +521,7 @@ namespace TELVAREN.IntelliSpace.Qt
 		private void ActivatePen()
 		{
 			if (LastAction == ActionType.Eraser || LastAction == ActionType.AppearanceMenu) {
-				QtInterface.QSelectButton(1);
+				QtInterface.QSelectButton((int)ButtonType.Pen);
 			}
 		}
 

@@ -78,14 +78,14 @@ namespace TELVAREN.IntelliSpace.Qt
 			this.DevPath = "";
 
 			DeviceExplorer explorer = new DeviceExplorer();
-			VideoDevice[] dev = explorer.EnumerateAllDevices();
-			for (int i = 0; i < dev.Length; i++) {
+			VideoDevice[] devices = explorer.EnumerateAllDevices();
+			for (int i = 0; i < devices.Length; i++) {
 				try {
-					if (dev[i] != null) {
-						Console.WriteLine("DEvice: Name: " + dev[i].Name+ " ID: " + dev[i].ID);
+					if (devices[i] != null) {
+						Console.WriteLine("DEvice: Name: " + devices[i].Name+ " ID: " + devices[i].ID);
 					}
-					if (dev[i] != null && dev[i].Name.Contains("Solvenex EyeSIGHT")) {
-						DevPath = dev[i].Path;
+					if (devices[i] != null && devices[i].Name.Contains("Solvenex EyeSIGHT")) {
+						DevPath = devices[i].Path;
 					}
 				} catch (Exception e) {
 					System.Console.WriteLine (e.Message);
@@ -137,33 +137,33 @@ namespace TELVAREN.IntelliSpace.Qt
 			
 			Alive = true;
 			
-			int re = -1;
+			int result = -1;
 			int count = 0;
 			// Up to 11 open and init attempts (count 0 to 10); a device whose init failed is
 			// closed before the next try.
-			while (re == -1 && count <= 10) {
+			while (result == -1 && count <= 10) {
 				Config = open_device(DevPath);
 				if (Config.ToInt64() == -1) {
 					this.CheckError(-1, "Could not open device.");
 				}
 
-				re = init_device(Config, camW, camH);
+				result = init_device(Config, camW, camH);
 
-				if (re == -1) {
+				if (result == -1) {
 					close_device(Config);
 				}
 				count++;
 			}
 
 			Console.WriteLine (count);
-			CheckError(re, "Could not initialize device.");
+			CheckError(result, "Could not initialize device.");
 			// After the last failed attempt the device is already closed.
-			if (re == -1) {
+			if (result == -1) {
 				Alive = false;
 				return;
 			}
-			re = start_capturing(Config);
-			if(re == -1)
+			result = start_capturing(Config);
+			if(result == -1)
 			{
 				// If capturing cannot start, the device is released and the whole start is retried
 				// at half width and height, e.g. 640x480, then 320x240, then 160x120.
@@ -173,7 +173,7 @@ namespace TELVAREN.IntelliSpace.Qt
 				close_device(Config);
 				if(camW < 160)
 				{
-					CheckError(re, "Could not start capturing from device.");
+					CheckError(result, "Could not start capturing from device.");
 					Alive = false;
 					return;
 				}
@@ -217,8 +217,8 @@ namespace TELVAREN.IntelliSpace.Qt
 				
 				// Runs once Stop clears Alive; the device is uninitialised and closed only if
 				// stopping succeeds.
-				re = stop_capturing(Config);
-				if(re != -1)
+				result = stop_capturing(Config);
+				if(result != -1)
 				{
 					uninit_device(Config);
 					close_device(Config);
@@ -239,9 +239,9 @@ namespace TELVAREN.IntelliSpace.Qt
 			this.IsPaused = true;
 		}
 		
-		private void CheckError(int re, string msg)
+		private void CheckError(int result, string msg)
 		{	
-			if(re == -1)
+			if(result == -1)
 			{
 				QtInterface.Instance.ShowMessageBox("Could not start EyeSIGHT document camera: " + msg, false);
 			}

@@ -259,12 +259,12 @@ namespace TELVAREN.IntelliSpace.Qt
 			StringCBDelegate stamppickedcb = new StringCBDelegate(this.StampPickedCB);
 			VoidCBDelegate exitingcb = new VoidCBDelegate(this.ExitingCB);
 			QuadIntCBDelegate colorChanged = new QuadIntCBDelegate(this.ColorChangedCB);
-			StringCBDelegate filenampePicked = new StringCBDelegate(this.FilenamePickedCB);
+			StringCBDelegate filenamePicked = new StringCBDelegate(this.FilenamePickedCB);
 			QuadIntCBDelegate dialogClosed = new QuadIntCBDelegate(this.DialogClosedCB);
 			TextEditFinishedCBDelegate textEditFinished = new TextEditFinishedCBDelegate(this.TextEditFinishedCB);
 			// Held for as long as the window runs, so the collector never frees what native code calls.
 			Callbacks = new Delegate[] { pointercb, widgetmovedcb, buttonclickedcb, pageselectedcb, contextItemSelectedcb, cloudsearchrequestedcb,
-				cloudimagepickedcb, stamppickedcb, exitingcb, colorChanged, filenampePicked, dialogClosed, textEditFinished };
+				cloudimagepickedcb, stamppickedcb, exitingcb, colorChanged, filenamePicked, dialogClosed, textEditFinished };
 
 			//set callbacks
 			SetPointerCallback(Marshal.GetFunctionPointerForDelegate(pointercb));
@@ -276,7 +276,7 @@ namespace TELVAREN.IntelliSpace.Qt
 			SetExitingCallback(Marshal.GetFunctionPointerForDelegate(exitingcb));
 			SetWidgetMovedCallback(Marshal.GetFunctionPointerForDelegate(widgetmovedcb));
 			SetColorChangedCallback(Marshal.GetFunctionPointerForDelegate(colorChanged));
-			SetFilenamePickedCallback(Marshal.GetFunctionPointerForDelegate(filenampePicked));
+			SetFilenamePickedCallback(Marshal.GetFunctionPointerForDelegate(filenamePicked));
 			SetTextEditFinishedCallback(Marshal.GetFunctionPointerForDelegate(textEditFinished));
 			SetDialogClosedCallback(Marshal.GetFunctionPointerForDelegate(dialogClosed));
 			SetStampPickedCallback(Marshal.GetFunctionPointerForDelegate(stamppickedcb));
@@ -322,8 +322,8 @@ namespace TELVAREN.IntelliSpace.Qt
 			// The array is pinned so the garbage collector cannot move it while native code reads
 			// through the raw pointer. The pin is released as soon as the call returns.
 			GCHandle data = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-			var ptr1 = data.AddrOfPinnedObject();
-			var img = QLoadImage(ptr1, bytes.Length, format, maxW, maxH, out w, out h);
+			var pinned = data.AddrOfPinnedObject();
+			var img = QLoadImage(pinned, bytes.Length, format, maxW, maxH, out w, out h);
 			data.Free();
 			return img;
 		}

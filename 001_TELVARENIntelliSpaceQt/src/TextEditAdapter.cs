@@ -95,7 +95,7 @@ namespace TELVAREN.IntelliSpace.Qt
 
 		private ITextElement OpenWindow(ITextElement text, EVector pos)
 		{
-			QtInterface.QSelectButton(0);
+			QtInterface.QSelectButton((int)ButtonType.Cursor);
 
 			EditingFinished = false;
 			EditedText = text;

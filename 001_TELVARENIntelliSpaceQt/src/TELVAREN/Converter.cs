@@ -16,8 +16,7 @@ namespace TELVAREN
 		{
 			if (brush != null)
 			{
-				EColor Brushr = brush;
-				Color color = new Color((byte)Brushr.R, (byte)Brushr.G, (byte)Brushr.B);
+				Color color = new Color((byte)brush.R, (byte)brush.G, (byte)brush.B);
 				// GDK needs the colour allocated in the system colormap before it can be used as a
 				// pixel value.
 				Colormap.System.AllocColor(ref color, true, true);
@@ -47,14 +46,14 @@ namespace TELVAREN
 		{
 			// Maps 16-bit GDK channels to bytes: 65535 * 255/65535 gives 255. Alpha is always
 			// opaque.
-			double star = 255.0 / 65535;
-			return new EColor(255, (byte)(brush.Red * star), (byte)(brush.Green * star), (byte)(brush.Blue * star));
+			double factor = 255.0 / 65535;
+			return new EColor(255, (byte)(brush.Red * factor), (byte)(brush.Green * factor), (byte)(brush.Blue * factor));
 		}
 		public static EColor ConverttoEcolor(Cairo.Color brush)
 		{
 			// Cairo channels run from 0.0 to 1.0, so 1.0 gives 255.
-			double star = 255;
-			return new EColor((byte)(brush.A * star), (byte)(brush.R * star), (byte)(brush.G * star), (byte)(brush.B * star));
+			double factor = 255;
+			return new EColor((byte)(brush.A * factor), (byte)(brush.R * factor), (byte)(brush.G * factor), (byte)(brush.B * factor));
 		}
 		public static EVector Convert(Point point)
 		{
@@ -104,27 +103,27 @@ namespace TELVAREN
 		private static string GetHex(int num)
 		{
 			// Values outside 0-15 give an empty string.
-			string returStr = "";
+			string hex = "";
 			switch (num)
 			{
-				case 0: returStr = "0"; break;
-				case 1: returStr = "1"; break; 
-				case 2: returStr = "2"; break;
-				case 3: returStr = "3"; break;
-				case 4: returStr = "4"; break;
-				case 5: returStr = "5"; break;
-				case 6: returStr = "6"; break;
-				case 7: returStr = "7"; break;
-				case 8: returStr = "8"; break;
-				case 9: returStr = "9"; break;
-				case 10: returStr = "A"; break;
-				case 11: returStr = "B"; break;
-				case 12: returStr = "C"; break;
-				case 13: returStr = "D"; break;
-				case 14: returStr = "E"; break;
-				case 15: returStr = "F"; break;
+				case 0: hex = "0"; break;
+				case 1: hex = "1"; break; 
+				case 2: hex = "2"; break;
+				case 3: hex = "3"; break;
+				case 4: hex = "4"; break;
+				case 5: hex = "5"; break;
+				case 6: hex = "6"; break;
+				case 7: hex = "7"; break;
+				case 8: hex = "8"; break;
+				case 9: hex = "9"; break;
+				case 10: hex = "A"; break;
+				case 11: hex = "B"; break;
+				case 12: hex = "C"; break;
+				case 13: hex = "D"; break;
+				case 14: hex = "E"; break;
+				case 15: hex = "F"; break;
 			}
-			return returStr;
+			return hex;
 		}
 	}
 }
