@@ -41,7 +41,7 @@ namespace Utils.Smoothing
 
             for (int i = 1; i < steps; i++)
             {
-                double t = (double)i / (double)(steps - 1);
+                double t = (double)i / (steps - 1);
                 Point npt = new Point((int)(ax * t * t * t + bx * t * t + f1x * t + f2x), (int)(ay * t * t * t + by * t * t + f1y * t + f2y));            //(2)
                 ret.Add(npt);
             }
